@@ -1,0 +1,358 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using dorrono.unity.CircleMenu;
+using dorrono.unity.Eox.Models;
+using dorrono.unity.Lib;
+using dorrono.unity.Obj;
+using UnityEngine;
+
+
+namespace dorrono.unity.Eox {
+    /// <summary>
+    /// Hosts one loaded model at a time under this object; loading a new link destroys the previous
+    /// model before the download starts.
+    /// </summary>
+    public class GenericController : MonoBehaviour {
+        public GameObject EmptyPrefab;
+        public GameObject GenericObject;
+        private MtlMaterialService _mtlMaterialService;
+
+        public MtlMaterialService MtlMaterialService {
+            get {
+                return _mtlMaterialService ?? (_mtlMaterialService = new MtlMaterialService());
+            }
+            set {
+                _mtlMaterialService = value;
+            }
+        }
+
+        private EoxImportService _eoxImportService;
+
+        public EoxImportService EoxImportService {
+            get {
+                return _eoxImportService ?? (_eoxImportService = new EoxImportService {
+                        MtlMaterialService = MtlMaterialService
+                    });
+            }
+            set {
+                _eoxImportService = value;
+            }
+        }
+
+        private EoxRemote.EoxRemoteCacheService _eoxRemoteCacheService;
+
+        public EoxRemote.EoxRemoteCacheService EoxRemoteCacheService {
+            get {
+                return _eoxRemoteCacheService ?? (_eoxRemoteCacheService = new EoxRemote.EoxRemoteCacheService());
+            }
+            set {
+                _eoxRemoteCacheService = value;
+            }
+        }
+
+        private string _currFilePath;
+
+        private ObjImportService _objImportService;
+
+        public ObjImportService ObjImportService {
+            get {
+                return _objImportService ?? (_objImportService = new ObjImportService {
+                        MtlMaterialService = MtlMaterialService
+                    });
+            }
+            set {
+                _objImportService = value;
+            }
+        }
+
+        private EoxRemote.ObjRemoteCacheService _objRemoteCacheService;
+
+        public EoxRemote.ObjRemoteCacheService ObjRemoteCacheService {
+            get {
+                return _objRemoteCacheService ?? (_objRemoteCacheService = new EoxRemote.ObjRemoteCacheService());
+            }
+            set {
+                _objRemoteCacheService = value;
+            }
+        }
+
+        private CallbackWrapperService _callbackWrapperService;
+
+        public CallbackWrapperService CallbackWrapperService {
+            get {
+                return _callbackWrapperService ?? (_callbackWrapperService = new CallbackWrapperService());
+            }
+            set {
+                _callbackWrapperService = value;
+            }
+        }
+
+        private int _scaleObj = 1000;
+
+        private Dictionary<EoxObject, GameObject> _children = new Dictionary<EoxObject, GameObject>();
+        // Use this for initialization
+
+        private void Start() {
+        }
+
+        // Update is called once per frame
+        private void Update() {
+        }
+
+        /// <summary>
+        /// Reports (error, loaded) through cb; loaded is false when the same link is already shown
+        /// or the link ends in neither .eox nor .obj, and both cases give no error.
+        /// </summary>
+        public void Load(string filePath, Action<Exception, bool> cb) {
+            transform.localScale = new Vector3(1,1,1);
+            Debug.Log("GenericController.Load(): " + filePath);
+            // Skips reloading the model already shown; _currFilePath is set only after a
+            // successful load, so a failed link is tried again next time.
+            if (string.Equals(_currFilePath, filePath)) {
+                cb(null, false);
+                return;
+            }
+            Clear();
+            // The pattern is not anchored at the end, so any link containing ".eox" takes this
+            // branch, checked before ".obj".
+            if (Regex.Match(filePath, @".*\.eox").Success) {
+                LoadEoxRemote(filePath, (ex, b) => {
+                    try {
+                        if (ex != null) {
+                            throw ex;
+                        }
+                        // EOX models are shown with the X axis mirrored; OBJ models keep scale
+                        // (1,1,1) from the start of Load.
+                        transform.localScale = new Vector3(-1,1,1);
+                        _currFilePath = filePath;
+                        Focus();
+                        cb(ex, b);
+                    } catch (Exception exx) {
+                        cb(exx, b);
+                    }
+                });
+            } else if (Regex.Match(filePath, @".*\.obj").Success) {
+                LoadObjRemote(filePath, (ex, b) => {
+                    try {
+                        if (ex != null) {
+                            throw ex;
+                        }
+                        _currFilePath = filePath;
+                        Focus();
+                        cb(ex, b);
+                    } catch (Exception exx) {
+                        cb(exx, b);
+                    }
+                });
+            } else {
+                cb(null, false);
+            }
+        }
+
+        private void LoadObjRemote(string fileUrl, Action<Exception, bool> cb) {
+            // The cached local path arrives through the dispatcher wrapper, so LoadObj, which
+            // starts a coroutine, is called from the wrapped callback instead of directly from the
+            // cache service.
+            ObjRemoteCacheService.GetCache(fileUrl, CallbackWrapperService.WrapDispatcher<string>((ex2, path) => {
+                try {
+                    if (ex2 != null) {
+                        throw ex2;
+                    }
+                    LoadObj(path, cb);
+                } catch (Exception ex) {
+                    cb(ex, false);
+                }
+            }, true));
+        }
+
+        /// <summary>
+        /// Public entry for a local OBJ file; the err argument from the loader is not checked, so a
+        /// failed parse still reaches the bounds code below.
+        /// </summary>
+        public void LoadObj(string filePath, Action<Exception, bool> cb) {
+            var eoxObject = new EoxObject();
+            var showLiveBuilding = SettingsController.GetInstance().Settings.ShowLiveBuilding;
+            var nextYieldDelta = SettingsController.GetInstance().Settings.NextYieldDelta;
+            StartCoroutine(OBJLoader.LoadOBJFile(filePath, showLiveBuilding, nextYieldDelta, (err, parentObject) => {
+                // A fresh EoxObject is used only as a key, with no MatClass, so ChangeMaterial
+                // never matches OBJ models.
+                _children[eoxObject] = parentObject;
+                parentObject.transform.parent = gameObject.transform;
+
+                // A default Bounds starts at the origin with zero size, so Encapsulate always
+                // includes (0,0,0) and the centre leans toward it.
+                var combinedBounds = new Bounds();
+                foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>()) {
+                    combinedBounds.Encapsulate(componentsInChild.bounds);
+                    componentsInChild.gameObject.AddComponent<BoxCollider>();
+                }
+                // Moving each renderer by the full offset and then the parent back down by its Y
+                // centres the model on X and Z while keeping its height; translateVec is not used.
+                var translateVecTemp = transform.position - combinedBounds.center;
+                var translateVec = new Vector3(translateVecTemp.x, 0, translateVecTemp.z);
+                foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>()) {
+                    componentsInChild.gameObject.transform.position += translateVecTemp;
+                }
+                parentObject.transform.position += new Vector3(0, -translateVecTemp.y, 0);
+
+                ChangeGenericObject(parentObject);
+                cb(null, true);
+            }));
+        }
+
+        private void LoadEoxRemote(string fileUrl, Action<Exception, bool> cb) {
+            EoxRemoteCacheService.GetCache(fileUrl, CallbackWrapperService.WrapDispatcher<string>((ex2, path) => {
+                try {
+                    if (ex2 != null) {
+                        throw ex2;
+                    }
+                    StartCoroutine(LoadEox(path, cb));
+                } catch (Exception ex) {
+                    cb(ex, false);
+                }
+            }, true));
+        }
+
+        /// <summary>
+        /// Spreads object creation over several frames, yielding after about 0.2 s of real time so
+        /// the app keeps drawing during large loads.
+        /// </summary>
+        private IEnumerator LoadEox(string filePath, Action<Exception, bool> cb) {
+            var showLiveBuilding = SettingsController.GetInstance().Settings.ShowLiveBuilding;
+            float nextYieldDelta = 0.2f;
+            float nextYield = Time.realtimeSinceStartup + nextYieldDelta;
+            var basePath = Path.GetDirectoryName(filePath);
+            Bounds combinedBounds = new Bounds();
+            GameObject parentObject = new GameObject(Path.GetFileName(filePath));
+            // When live building is off the parent stays hidden until every part is placed; it is
+            // always activated at the end.
+            parentObject.SetActive(showLiveBuilding);
+            foreach (EoxObject eoxObject in EoxImportService.CreatEoxObjects(filePath)) {
+                // Positions and per-part scale are multiplied by 1000; with _scaleObj at 1000, a
+                // position of (0.002, 0, 0.5) becomes (2, 0, 500).
+                Vector3 position = new Vector3(
+                    eoxObject.Position.x * _scaleObj,
+                    eoxObject.Position.y * _scaleObj,
+                    eoxObject.Position.z * _scaleObj);
+                var childObject = Instantiate(
+                    EmptyPrefab,
+                    position,
+                    eoxObject.Rotation);
+                childObject.transform.localScale = new Vector3(_scaleObj, _scaleObj, _scaleObj);
+                childObject.name = eoxObject.Id;
+                childObject.transform.parent = parentObject.transform;
+
+                // Parts are recorded here so ChangeMaterial can find them later by material class.
+                _children[eoxObject] = childObject;
+                MeshFilter meshFilter = childObject.GetComponent<MeshFilter>();
+                meshFilter.mesh = eoxObject.Geometry;
+                MeshRenderer meshRender = childObject.GetComponent<MeshRenderer>();
+                meshRender.material = MtlMaterialService.CreateMaterial(eoxObject.MtlMaterial);
+                Renderer renderer = childObject.GetComponent<Renderer>();
+                combinedBounds.Encapsulate(renderer.bounds);
+                if (nextYield < Time.realtimeSinceStartup) {
+                    nextYield = Time.realtimeSinceStartup + nextYieldDelta;
+                    yield return nextYield;
+                }
+            }
+            // Parenting happens after all parts are built, so the bounds above come from world
+            // positions before this object's transform applies.
+            parentObject.transform.parent = gameObject.transform;
+
+            var translateVecTemp = transform.position - combinedBounds.center;
+            var translateVec = new Vector3(translateVecTemp.x, 0, translateVecTemp.z);
+            foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>()) {
+                componentsInChild.gameObject.transform.position += translateVecTemp;
+            }
+            parentObject.transform.position += new Vector3(0, -translateVecTemp.y, 0);
+
+            ChangeGenericObject(parentObject);
+            parentObject.SetActive(true);
+            cb(null, true);
+        }
+
+        /// <summary>
+        /// Points each optional manipulation controller on this object at the new model so move,
+        /// rotate, scale, reset and look-at act on it.
+        /// </summary>
+        private void ChangeGenericObject(GameObject genericObject) {
+            GenericObject = genericObject;
+            var rotationController = gameObject.GetComponent<ObjectRotationController>();
+            if (rotationController != null) {
+                rotationController.ToRotate = genericObject;
+            }
+            var objectScaleController = gameObject.GetComponent<ObjectScaleController>();
+            if (objectScaleController != null) {
+                objectScaleController.ToScaleProp = genericObject;
+            }
+            var objectMoveController = gameObject.GetComponent<ObjectMoveController>();
+            if (objectMoveController != null) {
+                objectMoveController.ToMoveProp = genericObject;
+            }
+            var lookAtController = gameObject.GetComponent<LookAtController>();
+            if (lookAtController != null) {
+                lookAtController.ObjectOfInterest = genericObject;
+            }
+            var objectResetController = gameObject.GetComponent<ObjectResetController>();
+            if (objectResetController != null) {
+                objectResetController.ToResetProp = genericObject;
+            }
+        }
+
+        /// <summary>
+        /// Forgets the part map together with the model, so ChangeMaterial after Clear changes
+        /// nothing.
+        /// </summary>
+        public void Clear() {
+            if (GenericObject != null) {
+                Destroy(GenericObject);
+                GenericObject = null;
+            }
+            _children.Clear();
+        }
+
+        /// <summary>
+        /// Applies one shared material instance to every part whose material class equals varName;
+        /// the id must name a material already registered, or CreateMaterial throws.
+        /// </summary>
+        public void ChangeMaterial(string varName, string id) {
+            var material = MtlMaterialService.CreateMaterial(id);
+            if (material == null) {
+                throw new Exception("TODO");
+            }
+            foreach (KeyValuePair<EoxObject, GameObject> kvp in _children) {
+                if (string.Equals(kvp.Key.MatClass, varName)) {
+                    var meshRender = kvp.Value.GetComponent<MeshRenderer>();
+                    meshRender.material = material;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Pushes each part 60% further along its own world position from the origin, so a part at
+        /// (10,0,5) moves to (16,0,8); repeated calls keep spreading the parts.
+        /// </summary>
+        public void Explode() {
+            // Collects every renderer under this object, which includes the OBJ parts as well as
+            // EOX parts.
+            var componentsInChildren = gameObject.GetComponentsInChildren<Renderer>();
+            foreach (Renderer componentsInChild in componentsInChildren) {
+                var temp = new Vector3(
+                    componentsInChild.gameObject.transform.position.x * 0.6f,
+                    componentsInChild.gameObject.transform.position.y * 0.6f,
+                    componentsInChild.gameObject.transform.position.z * 0.6f);
+                componentsInChild.gameObject.transform.position += temp;
+            }
+        }
+
+        public void Focus() {
+            var tcc = FindObjectOfType<ToggleCameraController>();
+            if (tcc != null) {
+                tcc.Focus();
+            }
+        }
+    }
+}
