@@ -146,7 +146,7 @@ namespace dorrono.unity.CircleMenu
                         Menu leftCircleMenu = new Menu();
 
 
-                        this.MenuService.CreateSubItemsLeftMenu(null, CallbackWrapperService.WrapDispatcher(CallbackWrapperService.WrapLoadingIndicator((err, list) =>
+                        this.MenuService.CreateSubItemsLeftMenu(null, CallbackWrapperService.WrapDispatcher(CallbackWrapperService.WrapLoadingIndicator<System.Collections.Generic.List<MenuItems.IMenuItem>>((err, list) =>
                         {
 
                             try

@@ -1,5 +1,3 @@
-using dorrono.unity.Roads;
-using dorrono.unity.Roads.Models;
 using dorrono.unity.Vuforia;
 using System.Collections.Generic;
 using System.Globalization;

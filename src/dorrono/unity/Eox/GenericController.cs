@@ -269,8 +269,8 @@ namespace dorrono.unity.Eox {
             }
             parentObject.transform.position += new Vector3(0, -translateVecTemp.y, 0);
 
-            ChangeGenericObject(parentObject);
             parentObject.SetActive(true);
+            ChangeGenericObject(parentObject);
             cb(null, true);
         }
 

@@ -35,7 +35,7 @@ namespace dorrono.unity.EoxRemote{
         /// The key is the MD5 of the URL as dash-separated hex pairs, so each distinct URL gets its
         /// own cache folder.
         /// </summary>
-        private string GetKey(string fileUrl) {
+        internal string GetKey(string fileUrl) {
             HashAlgorithm algorithm = new MD5CryptoServiceProvider();
             return BitConverter.ToString(
                 algorithm.ComputeHash(Encoding.UTF8.GetBytes(fileUrl))
@@ -47,7 +47,7 @@ namespace dorrono.unity.EoxRemote{
         /// Rejects file names such as "../x" that would resolve outside the cache folder. The
         /// trailing separator stops ".../KEY" from also matching ".../KEYother".
         /// </summary>
-        private string GetCacheFilePath(string cacheFolder, string fileName) {
+        internal string GetCacheFilePath(string cacheFolder, string fileName) {
             string baseFull = Path.GetFullPath(cacheFolder);
             if (!baseFull.EndsWith(Path.DirectorySeparatorChar.ToString())) {
                 baseFull += Path.DirectorySeparatorChar;
@@ -212,13 +212,27 @@ namespace dorrono.unity.EoxRemote{
 
             try {
                 HashSet<string> materialUrls = new MtllibParserService().FindMaterialsInMatlibFile(filePath);
+                CopySubFiles(materialUrls, filePath, baseUrl, cacheFolder, cb);
+            }
+            catch (Exception e) {
+                cb(e, null);
+            }
 
+        }
+
+        /// <summary>
+        /// Downloads every file into the cache folder and calls back once: with filePath when all
+        /// are done, or with the first error.
+        /// </summary>
+        internal void CopySubFiles(HashSet<string> files, string filePath, string baseUrl, string cacheFolder, Action<Exception, string> cb) {
+
+            try {
                 bool failure = false;
                 // Counts outstanding downloads. The callback fires once, either on the first error
                 // or when the count reaches zero.
-                int iJobs = materialUrls.Count;
+                int iJobs = files.Count;
 
-                UnityEngine.Debug.Log("ObjRemoteCacheService::CopyMaterials() iJobs:" + iJobs);
+                UnityEngine.Debug.Log("ObjRemoteCacheService::CopySubFiles() iJobs:" + iJobs);
 
                 // An MTL that lists no files would otherwise never call back.
                 if (iJobs == 0) {
@@ -226,7 +240,7 @@ namespace dorrono.unity.EoxRemote{
                     return;
                 }
 
-                foreach(var stringToProcess in materialUrls) {
+                foreach(var stringToProcess in files) {
                   CopySubFile(stringToProcess, baseUrl, cacheFolder, (ex, res) => {
                       // After the first failure, later results are ignored, so cb is not called a
                       // second time.

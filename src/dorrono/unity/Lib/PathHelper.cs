@@ -8,7 +8,7 @@ namespace dorrono.unity.Lib{
         /// parts must hold at least one element. The existence log is a side effect that runs on
         /// every call.
         /// </summary>
-        public static string Combine(string[] parts) {
+        public static string Combine(params string[] parts) {
             string path = parts[0];
 
             for (int i = 1, c = parts.Length; i < c; i++) {

@@ -61,7 +61,9 @@ namespace dorrono.unity.Lib {
                             if (files != null) {
                                 // files is shared by GetCaches, so each result is written under
                                 // its URL.
-                                files[fileUrl] = cache;
+                                lock (_filesLock) {
+                                    files[fileUrl] = cache;
+                                }
                             }
 
                             cb(null, cache);
@@ -75,7 +77,9 @@ namespace dorrono.unity.Lib {
                 }
                 else {
                     if (files != null) {
-                        files[fileUrl] = cache;
+                        lock (_filesLock) {
+                            files[fileUrl] = cache;
+                        }
                     }
                     // A cache hit calls back synchronously, on the caller's thread.
                     cb(null, cache);
@@ -111,17 +115,18 @@ namespace dorrono.unity.Lib {
 
                 UnityEngine.Debug.Log("RemoteCacheService.GetCaches() fileUrl " + fileUrl);
                 GetCache(fileUrl, files, (ex, file) => {
-                    if (!failure) {
-                        if (ex != null) {
-                            UnityEngine.Debug.LogError("RemoteCacheService.GetCaches() " + ex);
-                            failure = true;
-                            cb(ex, null);
-                        }
-                        else {
-                            // The decrement has no lock, unlike in ObjRemoteCacheService.
-                            iJobs--;
-                            if (iJobs == 0) {
-                                cb(null, files);
+                    lock (_filesLock) {
+                        if (!failure) {
+                            if (ex != null) {
+                                UnityEngine.Debug.LogError("RemoteCacheService.GetCaches() " + ex);
+                                failure = true;
+                                cb(ex, null);
+                            }
+                            else {
+                                iJobs--;
+                                if (iJobs == 0) {
+                                    cb(null, files);
+                                }
                             }
                         }
                     }

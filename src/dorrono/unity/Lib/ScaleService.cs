@@ -14,7 +14,7 @@ namespace dorrono.unity.Lib{
                 obj1 = Camera.main.gameObject;
             }
 
-            if (obj1 != null && obj1.GetComponentInParent<Vuforia.VuforiaBehaviour>() != null) {
+            if (obj1 != null && obj1.GetComponentInParent<global::Vuforia.VuforiaBehaviour>() != null) {
                 obj1 = obj1.transform.parent.gameObject;
             }
 

@@ -17,7 +17,7 @@ namespace dorrono.unity.Locales
 			{
 				if (this.MsgBoxOkBtn != null)
 				{
-					this.MsgBoxOkBtn.text = I18n.__("");
+					this.MsgBoxOkBtn.text = I18n.__("MsgBoxOkBtn");
 				}
 			}
 			catch (Exception ex)

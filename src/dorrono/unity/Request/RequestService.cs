@@ -40,7 +40,15 @@ namespace dorrono.unity.Request
                     MyRemoteCertificateValidationCallback);
                 // also see http://wiki.unity3d.com/index.php/ValidateServerCertificate
 				Debug.Log("RequestService.Async(): Uri: " + req.Uri);
+                foreach (Action<Request> middleware in req.Middleware)
+                {
+                    middleware(req);
+                }
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(req.Uri);
+                foreach (var header in req.Header)
+                {
+                    request.Headers[header.Key] = header.Value;
+                }
                 request.Timeout = req.Timeout;
                 request.Method = req.Method.ToString();
                 WebRequestState webRequestState = new WebRequestState(req);

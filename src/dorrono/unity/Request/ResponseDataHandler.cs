@@ -9,7 +9,7 @@ namespace dorrono.unity.Request
         public T GetData<T> (string content, Request req, Response res) where T: class
         {
 			Debug.Log("ResponseDataHandler.GetData(): " + content);
-            return null;
+            return JsonUtility.FromJson<T>(content);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace Assets.Scripts.Api.Dorrono360
 			{
 				Exception ex = new Exception(req.error);
 				Debug.LogError("UnityWebRequestHelper.ProcessRequest<T>() Exception: " + ex);
+				cb(ex, default(T));
 			}
 			else
 			{
@@ -32,6 +33,7 @@ namespace Assets.Scripts.Api.Dorrono360
 			{
 				Exception ex = new Exception(req.error);
 				Debug.LogError("UnityWebRequestHelper.ProcessRequest<T>() Exception: " + ex);
+				cb(ex, null);
 			}
 			else
 			{
@@ -47,6 +49,7 @@ namespace Assets.Scripts.Api.Dorrono360
 			{
 				Exception ex = new Exception(req.error);
 				Debug.LogError("UnityWebRequestHelper.ProcessRequestList<T>() Exception: " + ex);
+				cb(ex, null);
 			}
 			else
 			{

@@ -47,7 +47,7 @@ namespace dorrono.unity.CircleMenu.MenuItems
 
             if (this.CatalogItem.configuration != null)
             {
-                Dorrono360Api.GetConfigParamList(this.CatalogItem.configuration, CallbackWrapperService.WrapDispatcher((ex, configParams) =>
+                Dorrono360Api.GetConfigParamList(this.CatalogItem.configuration, CallbackWrapperService.WrapDispatcher<List<ConfigParam>>((ex, configParams) =>
                 {
                     
                     if (ex != null)
@@ -101,7 +101,7 @@ namespace dorrono.unity.CircleMenu.MenuItems
                 GenericController gc = TargetManager.Instance.CurrentTarget.GetComponentInChildren<GenericController>();
                 if (gc != null)
                 {
-                    gc.Load(url, CallbackWrapperService.WrapDispatcher(CallbackWrapperService.WrapLoadingIndicator((ex, loaded) =>
+                    gc.Load(url, CallbackWrapperService.WrapDispatcher(CallbackWrapperService.WrapLoadingIndicator<bool>((ex, loaded) =>
                     {
 
                          if (ex != null)

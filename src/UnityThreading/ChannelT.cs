@@ -1,0 +1,4 @@
+namespace UnityThreading {
+	public class Channel<T> {
+	}
+}

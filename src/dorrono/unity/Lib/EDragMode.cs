@@ -1,0 +1,7 @@
+namespace dorrono.unity.Lib {
+  public enum EDragMode {
+    None,
+    Rotate,
+    Move
+  }
+}
