@@ -161,6 +161,7 @@ namespace Player
             var emptyPart = Make("EmptyPart", Prefabs);
             emptyPart.AddComponent<MeshFilter>();
             emptyPart.AddComponent<MeshRenderer>();
+            emptyPart.AddComponent<ExampleClass>();
 
             Canvas = Make("Canvas", null, true);
             Canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
@@ -168,7 +169,9 @@ namespace Player
             Canvas.AddComponent<Canvas>();
             Canvas.AddComponent<TextScaleController>();
             Canvas.AddComponent<Tt>();
-            Make("Title", Canvas).AddComponent<GUIText>().text = "AR Viewer";
+            var title = Make("Title", Canvas).AddComponent<GUIText>();
+            title.text = "AR Viewer";
+            title.fontSize = 14;
 
             SettingsArea = Rect("SettingsArea", Canvas, 200, 100, 1180, 670);
             SettingsArea.AddComponent<Image>();
@@ -263,7 +266,6 @@ namespace Player
             var noTrackingLookAt = ImageTarget.AddComponent<NoTrackingLookAtController>();
             noTrackingLookAt.Camera = ArCamera;
             noTrackingLookAt.Target = ImageTarget;
-            ImageTarget.AddComponent<ExampleClass>();
             Generic = Make("Generic", ImageTarget);
             Make("Anchor", Generic);
             GenericController = Generic.AddComponent<GenericController>();
