@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Linq;
 using dorrono.unity.CircleMenu;
 using System.Net;
@@ -66,6 +68,20 @@ namespace Tests
             var server = new CatalogServer(dataFolder);
             UseProxy(server.Start());
             return server;
+        }
+
+        /// <summary>
+        /// Runs frames until done, at most for the given time.
+        /// </summary>
+        public static bool Await(Func<bool> done, int milliseconds = 10000)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < milliseconds)
+            {
+                Host.RunFrame();
+                Thread.Sleep(10);
+            }
+            return done();
         }
 
         /// <summary>
