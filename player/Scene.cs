@@ -209,6 +209,8 @@ namespace Player
             SettingsController.NextYieldDeltaInputField = Control<InputField>("NextYieldDelta", SettingsPanel);
             SettingsController.ScalingSpeedInputField = Control<InputField>("ScalingSpeed", SettingsPanel);
             SettingsController.ScalingSpeed2Slider = Control<Slider>("ScalingSpeed2", SettingsPanel);
+            SettingsController.ScalingSpeed2Slider.minValue = 0.05f;
+            SettingsController.ScalingSpeed2Slider.value = 0.3f;
             SettingsController.QualityLevelDropdown = Control<Dropdown>("QualityLevel", SettingsPanel);
             SettingsController.TextureQualityDropdown = MakeDropdown("TextureQuality", SettingsPanel, "Full Res", "Half Res", "Quarter Res", "Eighth Res");
             SettingsController.AntialiasingDropdown = MakeDropdown("Antialiasing", SettingsPanel, "Disabled", "2x", "4x", "8x");
