@@ -25,7 +25,7 @@ namespace Tests
             Assert.True(scale > 1 && scale < 1000, "scale " + scale);
             Assert.False(session.Scene.LeftMenu.activeSelf);
             var article = (IMenuItem)session.Scene.LeftMenu.Menu().Menu.SelectedItem;
-            Assert.True(session.WaitUntil(() => article.SubItemsStatus == ESubItemsStatus.Loaded));
+            Assert.Equal(ESubItemsStatus.Loaded, article.SubItemsStatus);
             Assert.Equal(new[] { "Material" }, article.SubItems.Select(i => i.Name));
         }
 

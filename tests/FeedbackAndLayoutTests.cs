@@ -11,6 +11,7 @@ namespace Tests
         [Fact]
         public void LoadingShowsTheIndicatorErrorsShowTheExceptionWhenSetAndTheLogKeepsFive()
         {
+            _ = World.Server;
             World.NewDataPath();
             File.WriteAllText(Path.Combine(Application.persistentDataPath, "settings.json"), "{\"ShowExceptionsInMsgBox\": true}");
             var session = new Player.Session();

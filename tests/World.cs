@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Linq;
 using dorrono.unity.CircleMenu;
+using dorrono.unity.CircleMenu.MenuItems;
 using System.Net;
 using System.Net.Http;
 using Player;
@@ -100,6 +101,8 @@ namespace Tests
         {
             var session = NewSession();
             session.Tap("Catalog", "Furniture", "Table");
+            var article = (IMenuItem)session.Scene.LeftMenu.Menu().Menu.SelectedItem;
+            session.WaitUntil(() => article.SubItemsStatus == ESubItemsStatus.Loaded);
             return session;
         }
 
