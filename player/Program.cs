@@ -124,7 +124,7 @@ namespace Player
             }
         }
 
-        public bool WaitUntil(Func<bool> condition, int milliseconds = 30000)
+        public static bool WaitUntil(Func<bool> condition, int milliseconds = 30000)
         {
             var clock = Stopwatch.StartNew();
             while (!condition() && clock.ElapsedMilliseconds < milliseconds)

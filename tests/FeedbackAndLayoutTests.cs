@@ -76,18 +76,7 @@ namespace Tests
         [Fact]
         public void TtLogsAtStart()
         {
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                World.NewSession();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("asdf", output.ToString());
+            Assert.Contains("asdf", World.ConsoleOutput(() => World.NewSession()));
         }
     }
 }

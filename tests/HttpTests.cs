@@ -137,7 +137,7 @@ namespace Tests
             }));
             session.Scene.MainController.StartCoroutine(api.GetCatalogItemList("demo", "lighting", (ex, list) => items = list));
 
-            Assert.True(session.WaitUntil(() => catalogs != null && items != null, 10000));
+            Assert.True(World.Await(() => catalogs != null && items != null));
             Assert.Equal(new[] { "Furniture", "Lighting" }, catalogs.Select(c => c.label));
             Assert.Equal("lamp", Assert.Single(items).name);
             Assert.Equal(Environment.CurrentManagedThreadId, thread);
@@ -228,7 +228,7 @@ namespace Tests
             bool called = false;
             session.Scene.MainController.StartCoroutine(api.GetCatalogList((ex, list) => { error = ex; called = true; }));
 
-            Assert.True(session.WaitUntil(() => called, 10000));
+            Assert.True(World.Await(() => called));
             _ = World.Server;
             Assert.NotNull(error);
         }

@@ -1,6 +1,6 @@
-using System;
 using System.IO;
 using dorrono.unity.Locales;
+using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,7 +15,7 @@ namespace Tests
             var session = World.NewSession();
             session.Tap("Menu", "Share");
             var folder = Path.Combine(Application.persistentDataPath, "Temp", "ScreenShots");
-            Assert.True(session.WaitUntil(() => Directory.Exists(folder) && Directory.GetFiles(folder, "*.png").Length == 1));
+            Assert.True(Session.WaitUntil(() => Directory.Exists(folder) && Directory.GetFiles(folder, "*.png").Length == 1));
             var png = File.ReadAllBytes(Directory.GetFiles(folder)[0]);
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png[..4]);
             Assert.Equal(Screen.width, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
@@ -63,18 +63,8 @@ namespace Tests
         public void HilfeOpensTheLocalizedHelpAddress()
         {
             var session = World.NewSession();
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                session.Tap("Menu", "Hilfe");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("Application.OpenURL(): " + I18n.__("HelpUri"), output.ToString());
+            var output = World.ConsoleOutput(() => session.Tap("Menu", "Hilfe"));
+            Assert.Contains("Application.OpenURL(): " + I18n.__("HelpUri"), output);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Linq;
 using dorrono.unity.CircleMenu;
 using dorrono.unity.CircleMenu.MenuItems;
@@ -76,13 +74,7 @@ namespace Tests
         /// </summary>
         public static bool Await(Func<bool> done, int milliseconds = 10000)
         {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < milliseconds)
-            {
-                Host.RunFrame();
-                Thread.Sleep(10);
-            }
-            return done();
+            return Session.WaitUntil(done, milliseconds);
         }
 
         /// <summary>
@@ -97,12 +89,31 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// What the action writes to the console.
+        /// </summary>
+        public static string ConsoleOutput(Action action)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         public static Session WithTable()
         {
             var session = NewSession();
             session.Tap("Catalog", "Furniture", "Table");
             var article = (IMenuItem)session.Scene.LeftMenu.Menu().Menu.SelectedItem;
-            session.WaitUntil(() => article.SubItemsStatus == ESubItemsStatus.Loaded);
+            Session.WaitUntil(() => article.SubItemsStatus == ESubItemsStatus.Loaded);
             return session;
         }
 

@@ -25,10 +25,6 @@ namespace UnityThreading {
 
 		public bool HasEnded { get; private set; }
 
-		public bool IsEnded {
-			get { return HasEnded; }
-		}
-
 		public static Task Create(Action action) {
 			return new Task(action);
 		}

@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         public static float DeltaTime { get; set; } = 1f / 30f;
 
-        public static int FrameCount => Time.frameCount;
-
         public static IEnumerable<GameObject> RootObjects => Scene.Roots();
 
         public static void SetScreenSize(int width, int height)
@@ -29,8 +27,6 @@ namespace UnityEngine
         public static void SetAxis(string name, float value) => Input.SetAxis(name, value);
 
         public static void SetTouches(params Touch[] touches) => Input.SetTouches(touches);
-
-        public static void SetEvent(Event e) => Event.current = e;
 
         public static void RunFrame()
         {
