@@ -205,6 +205,7 @@ namespace Player
             SettingsController = settings.AddComponent<SettingsController>();
             SettingsController.SettingsPanel = SettingsPanel;
             SettingsController.ShowArStatusToggle = Control<Toggle>("ShowArStatus", SettingsPanel);
+            SettingsController.ShowArStatusToggle.isOn = true;
             SettingsController.ShowLiveBuildingToggle = Control<Toggle>("ShowLiveBuilding", SettingsPanel);
             SettingsController.NextYieldDeltaInputField = Control<InputField>("NextYieldDelta", SettingsPanel);
             SettingsController.ScalingSpeedInputField = Control<InputField>("ScalingSpeed", SettingsPanel);

@@ -25,8 +25,9 @@ namespace Tests
 
             World.NewDataPath();
             PlayerPrefs.SetString("Language", "de");
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "settings.json"), "{\"NextYieldDelta\": 0.5, \"Antialiasing\": 8}");
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "settings.json"), "{\"NextYieldDelta\": 0.5, \"Antialiasing\": 8, \"ShowArStatus\": false}");
             var session = new Session();
+            Assert.False(session.Scene.Ampel.activeSelf);
             Assert.Equal(0.5f, SettingsController.GetInstance().Settings.NextYieldDelta);
             var antialiasing = SettingsController.GetInstance().AntialiasingDropdown;
             Assert.Equal("8x", antialiasing.options[antialiasing.value].text);

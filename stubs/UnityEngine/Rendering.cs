@@ -174,12 +174,12 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int level = 5;
+        private static int level;
 
         public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int masterTextureLimit { get; set; }
-        public static int antiAliasing { get; set; } = 2;
-        public static int vSyncCount { get; set; } = 1;
+        public static int antiAliasing { get; set; }
+        public static int vSyncCount { get; set; }
         public static float shadowDistance { get; set; } = 150f;
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, 5);
