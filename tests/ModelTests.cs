@@ -22,6 +22,10 @@ namespace Tests
             "g front\nusemtl red\nf 1 2 3 4\n" +
             "g back\nusemtl blue\nf 1 3 2\nusemtl green\nf 1 4 3\n";
 
+        private const string TwoObjects =
+            "o left\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n" +
+            "o right\nv 5 0 0\nv 6 0 0\nv 5 1 0\nf 4 5 6\n";
+
         private static string Write(string folder, string name, string text)
         {
             var path = Path.Combine(folder, name);
@@ -47,9 +51,10 @@ namespace Tests
         }
 
         [Fact]
-        public void ObjSplitsQuadsAndKeepsOneMaterialPerGroup()
+        public void ObjSplitsQuadsKeepsOneMaterialPerGroupAndTheFacesOfEveryObject()
         {
-            var obj = new Obj(Write(new TempFolder().Path, "groups.obj", ThreeGroups));
+            var folder = new TempFolder().Path;
+            var obj = new Obj(Write(folder, "groups.obj", ThreeGroups));
             obj.Parse();
 
             var parts = obj.CreateMeshDataList();
@@ -60,6 +65,12 @@ namespace Tests
             Assert.Equal(new[] { 0f, 0f, 1f, 0f, 1f, 1f }, parts[0].tvertices.Select(v => v.y));
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, parts[0].triangles);
             Assert.Null(parts[0].tuvs);
+
+            obj = new Obj(Write(folder, "objects.obj", TwoObjects));
+            obj.Parse();
+            parts = obj.CreateMeshDataList();
+            Assert.Equal(2, parts.Count);
+            Assert.Equal(new[] { 0f, 1f, 0f, 5f, 6f, 5f }, parts.SelectMany(p => p.tvertices).Select(v => v.x));
         }
 
         [Fact]

@@ -282,7 +282,8 @@ namespace dorrono.unity.Obj
 		{
 			List<MeshData> retval = new List<MeshData> ();
 
-			foreach (GroupData gd in buffer.current.groups) {
+			foreach (ObjectData od in buffer.objects)
+			foreach (GroupData gd in od.groups) {
 				MeshData meshData = null;
 				int limit = 64998;
 				int iCounter = 0;
