@@ -17,9 +17,6 @@ namespace Tests
 {
     public class HttpTests
     {
-        private const string Demo = "http://data.catalog-host.example/demo/";
-        private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data");
-
         [Serializable]
         public class Thing
         {
@@ -41,16 +38,16 @@ namespace Tests
             var file = Path.Combine(World.NewDataPath(), "lamp.obj");
             Exception error = null;
             Response text = null, saved = null;
-            new RequestService().Async(new Request { BufferSize = 16 }.Get(Demo + "getCatalogList.php"), (ex, res) => { error ??= ex; text = res; });
-            var post = new Request { BufferSize = 16 }.Post(Demo + "models/lamp/lamp.obj").Body("a=1")
+            new RequestService().Async(new Request { BufferSize = 16 }.Get(World.Demo + "getCatalogList.php"), (ex, res) => { error ??= ex; text = res; });
+            var post = new Request { BufferSize = 16 }.Post(World.Demo + "models/lamp/lamp.obj").Body("a=1")
                 .SetResponseContentHandler(new ResponseFileContentHandler(file));
             new RequestService().Async(post, (ex, res) => { error ??= ex; saved = res; });
 
             Assert.True(World.Await(() => error != null || (text != null && saved != null)));
             Assert.Null(error);
-            Assert.Equal(File.ReadAllText(Path.Combine(Data, "getCatalogList.json")), text.Content);
+            Assert.Equal(File.ReadAllText(Path.Combine(World.Data, "getCatalogList.json")), text.Content);
             Assert.Equal(file, saved.Content);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Data, "models", "lamp", "lamp.obj")), File.ReadAllBytes(file));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(World.Data, "models", "lamp", "lamp.obj")), File.ReadAllBytes(file));
             Assert.Contains("POST /demo/models/lamp/lamp.obj", World.Server.Requests);
         }
 
@@ -60,7 +57,7 @@ namespace Tests
             World.UseProxy(FreePort(out var silent));
             Exception error = null;
             var clock = Stopwatch.StartNew();
-            new RequestService().Async(new Request().Get(Demo + "getCatalogList.php").SetTimeout(300), (ex, res) => error = ex);
+            new RequestService().Async(new Request().Get(World.Demo + "getCatalogList.php").SetTimeout(300), (ex, res) => error = ex);
 
             Assert.True(World.Await(() => error != null));
             silent.Stop();
@@ -73,9 +70,9 @@ namespace Tests
         public void RequestSyncAndASyncReturnTheBody()
         {
             _ = World.Server;
-            var expected = File.ReadAllText(Path.Combine(Data, "categories", "chairs.json"));
+            var expected = File.ReadAllText(Path.Combine(World.Data, "categories", "chairs.json"));
             Response asyncResponse = null;
-            var request = new Request().Get(Demo + "getCategory.php?catalog=demo&category=chairs");
+            var request = new Request().Get(World.Demo + "getCategory.php?catalog=demo&category=chairs");
 
             request.ASync((ex, res) => asyncResponse = res);
 
@@ -89,7 +86,7 @@ namespace Tests
             _ = World.Server;
             var cache = new RemoteCacheService(Path.Combine(World.NewDataPath(), "images"));
             var query = Guid.NewGuid().ToString("N");
-            var url = Demo + "images/wood.png?" + query;
+            var url = World.Demo + "images/wood.png?" + query;
             Exception error = null;
             string first = null, second = null;
             cache.GetCache(url, (ex, file) => { error = ex; first = file; });
@@ -97,7 +94,7 @@ namespace Tests
             cache.GetCache(url, (ex, file) => second = file);
 
             Assert.Null(error);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Data, "images", "wood.png")), File.ReadAllBytes(first));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(World.Data, "images", "wood.png")), File.ReadAllBytes(first));
             Assert.Equal(first, second);
             Assert.Single(World.Server.Requests, r => r.StartsWith("GET /demo/images/wood.png?" + query));
         }
@@ -112,11 +109,11 @@ namespace Tests
             List<ConfigParam> config = null;
             api.GetCatalogList((ex, list) => catalogs = list);
             api.GetCatalogItemList("demo", "chairs", (ex, list) => items = list);
-            api.GetConfigParamList(Demo + "config/table.json", (ex, list) => config = list);
+            api.GetConfigParamList(World.Demo + "config/table.json", (ex, list) => config = list);
 
             Assert.True(World.Await(() => catalogs != null && items != null && config != null));
             Assert.Equal(new[] { "furniture", "lighting" }, catalogs.Select(c => c.name));
-            Assert.Equal(Demo + "models/chair/chair.obj", Assert.Single(items).filename);
+            Assert.Equal(World.Demo + "models/chair/chair.obj", Assert.Single(items).filename);
             Assert.Equal("wood", Assert.Single(config).@default);
             Assert.Equal(new[] { "wood", "steel" }, config[0].items.Select(i => i.id));
             Assert.Contains("GET /demo/getCategory.php?catalog=demo&category=chairs", World.Server.Requests);
@@ -149,7 +146,7 @@ namespace Tests
             _ = World.Server;
             Exception error = null;
             bool called = false;
-            new RequestService().Async(new Request().Get(Demo + "models/none.obj"), (ex, res) => { error = ex; called = true; });
+            new RequestService().Async(new Request().Get(World.Demo + "models/none.obj"), (ex, res) => { error = ex; called = true; });
 
             Assert.True(World.Await(() => called));
             var response = Assert.IsType<HttpWebResponse>(Assert.IsType<WebException>(error).Response);
@@ -160,8 +157,8 @@ namespace Tests
         public void GetCachesCallsBackOnceWithEveryFile()
         {
             _ = World.Server;
-            var names = Directory.GetFiles(Path.Combine(Data, "images")).Select(Path.GetFileName).ToList();
-            var urls = new HashSet<string>(names.Select(n => Demo + "images/" + n));
+            var names = Directory.GetFiles(Path.Combine(World.Data, "images")).Select(Path.GetFileName).ToList();
+            var urls = new HashSet<string>(names.Select(n => World.Demo + "images/" + n));
             var cache = new RemoteCacheService(Path.Combine(World.NewDataPath(), "batch"));
             int calls = 0;
             Exception error = null;
@@ -181,7 +178,7 @@ namespace Tests
             Assert.Equal(urls.OrderBy(u => u), files.Keys.OrderBy(u => u));
             foreach (var name in names)
             {
-                Assert.Equal(File.ReadAllBytes(Path.Combine(Data, "images", name)), File.ReadAllBytes(files[Demo + "images/" + name]));
+                Assert.Equal(File.ReadAllBytes(Path.Combine(World.Data, "images", name)), File.ReadAllBytes(files[World.Demo + "images/" + name]));
             }
         }
 
@@ -191,7 +188,7 @@ namespace Tests
             _ = World.Server;
             var token = Guid.NewGuid().ToString("N");
             Response got = null;
-            var request = new Request().Get(Demo + "getCatalogList.php").Set("X-Token", token)
+            var request = new Request().Get(World.Demo + "getCatalogList.php").Set("X-Token", token)
                 .Use(r => r.Set("X-Via", "middleware-" + token));
             new RequestService().Async(request, (ex, res) => got = res);
 
@@ -207,7 +204,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(folder, "thing.json"), "{\"name\":\"lamp\",\"count\":3}");
             var server = World.ServeFrom(folder);
             Thing thing = null;
-            new RequestService().Async<Thing>(new Request().Get(Demo + "thing.json"), (ex, data) => thing = data);
+            new RequestService().Async<Thing>(new Request().Get(World.Demo + "thing.json"), (ex, data) => thing = data);
 
             Assert.True(World.Await(() => thing != null));
             server.Stop();

@@ -14,9 +14,6 @@ namespace Tests
 {
     public class ModelTests
     {
-        private const string Demo = "http://data.catalog-host.example/demo/";
-        private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data");
-
         private const string ThreeGroups =
             "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\n" +
             "g front\nusemtl red\nf 1 2 3 4\n" +
@@ -39,7 +36,7 @@ namespace Tests
         {
             var service = new ObjImportService { MtlMaterialService = new MtlMaterialService() };
 
-            var seat = Assert.Single(service.CreatEoxObjects(Path.Combine(Data, "models", "chair", "chair.obj")));
+            var seat = Assert.Single(service.CreatEoxObjects(Path.Combine(World.Data, "models", "chair", "chair.obj")));
             var material = service.MtlMaterialService.CreateMaterial(seat.MtlMaterial);
 
             Assert.Equal("fabric", seat.MatClass);
@@ -123,7 +120,7 @@ namespace Tests
                     MapKd = map,
                     Ns = 250,
                     Kd = new Vector3(1, 0, 0),
-                    BasePath = Path.Combine(Data, "models", "chair")
+                    BasePath = Path.Combine(World.Data, "models", "chair")
                 });
             }
 
@@ -151,7 +148,7 @@ namespace Tests
             World.NewDataPath();
             Exception error = null;
             string eox = null;
-            new ObjRemoteCacheService().GetCacheAndConvertToEox(Demo + "models/chair/chair.obj", (ex, file) => { error = ex; eox = file ?? ""; });
+            new ObjRemoteCacheService().GetCacheAndConvertToEox(World.Demo + "models/chair/chair.obj", (ex, file) => { error = ex; eox = file ?? ""; });
             Assert.True(World.Await(() => eox != null));
             Assert.Null(error);
 
@@ -177,7 +174,7 @@ namespace Tests
             var server = World.ServeFrom(served);
             Exception error = null;
             bool called = false;
-            new ObjRemoteCacheService().GetCache(Demo + "evil/evil.obj", (ex, file) => { error = ex; called = true; });
+            new ObjRemoteCacheService().GetCache(World.Demo + "evil/evil.obj", (ex, file) => { error = ex; called = true; });
             Assert.True(World.Await(() => called));
             server.Stop();
             _ = World.Server;

@@ -19,6 +19,9 @@ namespace Tests
     /// </summary>
     public static class World
     {
+        public const string Demo = "http://data.catalog-host.example/demo/";
+        public static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data");
+
         private static CatalogServer _server;
         private static int _port;
 
