@@ -7,6 +7,7 @@ public class LoadingIndicatorController : MonoBehaviour {
     public Texture2D[] Frames;
     public int FramesPerSecond;
     private Image _imageComponent;
+    private Sprite[] _sprites;
 
     /// <summary>
     /// A nesting counter, not a flag: the indicator shows while any started load has not stopped.
@@ -28,8 +29,9 @@ public class LoadingIndicatorController : MonoBehaviour {
             // Frames must be non-empty, otherwise the modulo divides by zero.
             int index = (int)(Time.time * FramesPerSecond) % Frames.Length;
 
-            // A new Sprite is created every frame while the indicator runs.
-            _imageComponent.sprite = Sprite.Create(Frames[index], new Rect(0, 0, Frames[index].width, Frames[index].height), new Vector2(0.5f, 0.5f));
+            // Each frame's Sprite is created once and kept.
+            _sprites = _sprites ?? new Sprite[Frames.Length];
+            _imageComponent.sprite = _sprites[index] ?? (_sprites[index] = Sprite.Create(Frames[index], new Rect(0, 0, Frames[index].width, Frames[index].height), new Vector2(0.5f, 0.5f)));
         }
     }
 

@@ -45,6 +45,11 @@ namespace Tests
             Assert.True(session.Scene.MessagePanel.activeSelf);
             Assert.Equal(I18n.__("ErrorNetworkMsgBoxBody"), session.Scene.MessagePanelController.BodyText.text);
             Assert.False(session.Scene.LeftMenu.activeSelf);
+
+            session.Tap("OK");
+            var catalogs = new CatalogsMenuItem();
+            catalogs.Action(null, null);
+            Assert.True(World.Await(() => catalogs.SubItemsStatus == ESubItemsStatus.Error && session.Scene.MessagePanel.activeSelf));
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace Tests
                 session.Execute("tap Menu");
                 var inner = session.Scene.RightMenu.transform.GetChild(0).GetComponent<RectTransform>();
                 Assert.Equal(new Vector2(640, 640), inner.sizeDelta);
-                Assert.Equal(640 + 2 * 320, session.Scene.RightMenu.transform.position.x);
+                Assert.Equal(640 + 320, session.Scene.RightMenu.transform.position.x);
                 Assert.Equal(28, UnityEngine.Object.FindObjectOfType<GUIText>().fontSize);
             }
             finally
@@ -71,6 +71,7 @@ namespace Tests
             var outer = new TextureCircleService().CreateOuterCircle(source);
             Assert.Equal(2 * (int)(Math.Sqrt(128) / 2), outer.width);
             Assert.Equal(Color.clear, outer.GetPixel(0, 0));
+            Assert.Equal(Color.red, outer.GetPixel(2, 2));
         }
 
         [Fact]

@@ -25,10 +25,13 @@ namespace Tests
 
             World.NewDataPath();
             PlayerPrefs.SetString("Language", "de");
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "settings.json"), "{\"NextYieldDelta\": 0.5, \"Antialiasing\": 8, \"ShowArStatus\": false}");
+            QualitySettings.SetQualityLevel(5);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "settings.json"), "{\"NextYieldDelta\": 0.5, \"Antialiasing\": 8, \"ShowArStatus\": false, \"ScalingSpeed2\": 0.5}");
             var session = new Session();
             Assert.False(session.Scene.Ampel.activeSelf);
             Assert.Equal(0.5f, SettingsController.GetInstance().Settings.NextYieldDelta);
+            Assert.Equal(0.5f, SettingsController.GetInstance().ScalingSpeed2Slider.value);
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
             var antialiasing = SettingsController.GetInstance().AntialiasingDropdown;
             Assert.Equal("8x", antialiasing.options[antialiasing.value].text);
             Assert.Equal("de", PlayerPrefs.GetString("Language"));

@@ -65,7 +65,7 @@ namespace dorrono.unity.CircleMenu
 
             // Listeners are attached before LoadSettings, so restoring the controls there fires
             // the handlers that apply each value and save again. A control whose value does not
-            // change fires nothing.
+            // change fires nothing, so LoadSettings applies each value once more itself.
             ShowArStatusToggle.onValueChanged.AddListener((a) => OnShowArStatusToggle());
             ShowLiveBuildingToggle.onValueChanged.AddListener((a) => OnShowLiveBuildingToggle());
             NextYieldDeltaInputField.onValueChanged.AddListener((a) => OnNextYieldDeltaChange());
@@ -139,12 +139,20 @@ namespace dorrono.unity.CircleMenu
         {
             // The invariant culture keeps '.' as the decimal separator on every device locale,
             // matching the text written by LoadSettings.
+            if (string.IsNullOrEmpty(NextYieldDeltaInputField.text))
+            {
+                return;
+            }
             Settings.NextYieldDelta = float.Parse(NextYieldDeltaInputField.text, CultureInfo.InvariantCulture);
             SaveSettings();
         }
 
         public void OnScalingSpeedChange()
         {
+            if (string.IsNullOrEmpty(ScalingSpeedInputField.text))
+            {
+                return;
+            }
             Settings.ScalingSpeed = float.Parse(ScalingSpeedInputField.text, CultureInfo.InvariantCulture);
             var scaler = FindObjectOfType<ObjectScaleController>();
             if (scaler != null)
@@ -200,6 +208,10 @@ namespace dorrono.unity.CircleMenu
 
         public void OnShadowDistanceChange()
         {
+            if (string.IsNullOrEmpty(ShadowDistance.text))
+            {
+                return;
+            }
             Settings.ShadowDistance = QualitySettings.shadowDistance = float.Parse(ShadowDistance.text, CultureInfo.InvariantCulture);
             SaveSettings();
         }
@@ -244,6 +256,7 @@ namespace dorrono.unity.CircleMenu
             ShowArStatusToggle.isOn = Settings.ShowArStatus;
             ShowLiveBuildingToggle.isOn = Settings.ShowLiveBuilding;
             NextYieldDeltaInputField.text = Settings.NextYieldDelta.ToString(CultureInfo.InvariantCulture);
+            ScalingSpeed2Slider.value = Settings.ScalingSpeed2;
             ScalingSpeedInputField.text = Settings.ScalingSpeed.ToString(CultureInfo.InvariantCulture);
             QualityLevelDropdown.value = Settings.QualityLevel;
             TextureQualityDropdown.value = Settings.TextureQuality;
@@ -253,6 +266,16 @@ namespace dorrono.unity.CircleMenu
             VSyncDropdown.value = Settings.VSync;
             ShadowDistance.text = Settings.ShadowDistance.ToString(CultureInfo.InvariantCulture);
             MultiShadowToggle.isOn = Settings.MultiShadow;
+
+            OnShowArStatusToggle();
+            OnScalingSpeed2Change();
+            OnScalingSpeedChange();
+            OnQualityLevelChange();
+            OnTextureQualityChange();
+            OnAntialiasingChange();
+            OnVSyncChange();
+            OnShadowDistanceChange();
+            OnMultiShadowToggle();
         }
     }
 }

@@ -10,6 +10,9 @@ namespace dorrono.unity.Lib{
         }
 
         void OnDrawGizmosSelected() {
+            if (rend == null) {
+                rend = GetComponent<Renderer>();
+            }
             Vector3 center = rend.bounds.center;
             float radius = rend.bounds.extents.magnitude;
             Gizmos.color = Color.white;

@@ -151,10 +151,10 @@ namespace dorrono.unity.Lib {
 
     void OnDoubleClick() {
       Debug.Log("OnDoubleClick");
-      Reset();
+      ResetAll();
     }
 
-    public void Reset() {
+    public void ResetAll() {
       // All three controllers must exist under this object, including inactive ones, or Reset
       // throws.
       ObjectRotationController rotationController = gameObject.GetComponentInChildren<ObjectRotationController>(true);

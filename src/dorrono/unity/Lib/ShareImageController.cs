@@ -45,6 +45,7 @@ namespace dorrono.unity.Lib
 					Directory.CreateDirectory(path);
 				}
 				byte[] bytes = texture.EncodeToPNG();
+				Destroy(texture);
 				string text = Path.Combine(path, DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
 				File.WriteAllBytes(text, bytes);
 				Debug.Log("ShareImageController.ShareScreenshot() destination: " + text);
@@ -54,7 +55,7 @@ namespace dorrono.unity.Lib
 				AndroidJavaObject intentObject = new AndroidJavaObject ("android.content.Intent");
 				intentObject.Call<AndroidJavaObject> ("setAction", sIntent.GetStatic<string> ("ACTION_SEND"));
 				var uri = new AndroidJavaClass ("android.net.Uri");
-				var uObject = uri.CallStatic<AndroidJavaObject>("parse",text);
+				var uObject = uri.CallStatic<AndroidJavaObject>("parse", "file://" + text);
 				intentObject.Call<AndroidJavaObject>("putExtra",sIntent.GetStatic<string>("EXTRA_STREAM"),uObject);
 				intentObject.Call<AndroidJavaObject>("setType", "image/png");
 				AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -63,8 +64,9 @@ namespace dorrono.unity.Lib
 
 
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Debug.LogError("ShareImageController.ShareScreenshot(): " + ex);
 			}
 			this._isProcessing = false;
 			if (this.UiCanvas != null)

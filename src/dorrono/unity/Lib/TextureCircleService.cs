@@ -16,10 +16,10 @@ namespace dorrono.unity.Lib
 			{
 				for (int j = 0; j < num2; j++)
 				{
-					float num5 = (float)(i - num) - (float)num3;
-					float num6 = (float)(j - num) - (float)num4;
+					float num5 = (float)(i - num);
+					float num6 = (float)(j - num);
 					float num7 = Mathf.Sqrt(num5 * num5 + num6 * num6);
-					if ((float)num7 <= (float)num && (float)i > (float)num3 && i < num3 + sourceTex.width && (float)j > (float)num4 && j < num4 + sourceTex.height)
+					if ((float)num7 <= (float)num && (float)i >= (float)num3 && i < num3 + sourceTex.width && (float)j >= (float)num4 && j < num4 + sourceTex.height)
 					{
 						texture2D.SetPixel(i, j, sourceTex.GetPixel(i - num3, j - num4));
 					}

@@ -63,9 +63,7 @@ namespace dorrono.unity.CircleMenu.MenuItems
                         {
                             Debug.Log("ArticleMenuItem.CreateSubItems(): Count: " + configParams.Count);
                         }
-                        // This loop reads configParams even when it is null, which the count log
-                        // just above allows for.
-                        foreach (ConfigParam cp in configParams)
+                        foreach (ConfigParam cp in configParams ?? new List<ConfigParam>())
                         {
                             ConfigParamMenuItem item = null;
 

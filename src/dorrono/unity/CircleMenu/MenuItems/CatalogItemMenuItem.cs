@@ -109,13 +109,13 @@ namespace dorrono.unity.CircleMenu.MenuItems
                             images.Add(catalogItem.image);
                         }
 
-                        // A cache failure is only logged; SubItems is left alone, so the status
-                        // stays Loading.
                         RemoteCacheService.GetCaches(images, delegate(Exception ex, Dictionary<string, string> files)
                         {
                             if (ex != null)
                             {
                                 UnityEngine.Debug.LogError("CatalogItemMenuItem::CreateSubItems() " + ex);
+                                MessageBox.Show(ex);
+                                SubItemsStatus = ESubItemsStatus.Error;
                             }
                             else
                             {

@@ -70,13 +70,19 @@ namespace dorrono.unity.CircleMenu.MenuItems
 
             SubItemsStatus = ESubItemsStatus.Loading;
 
-            // The err argument is never checked; on a failed request the catalogs list may be
-            // null, and the foreach below would then throw inside the callback.
             Dorrono360Api.GetCatalogList(
                 CallbackWrapperService.WrapDispatcher(
                 CallbackWrapperService.WrapLoadingIndicator(
                 delegate(Exception err, List<Catalog> catalogs)
                 {
+                    if (err != null)
+                    {
+                        UnityEngine.Debug.LogError("CatalogsMenuItem::CreateSubItems() " + err);
+                        MessageBox.Show(err);
+                        SubItemsStatus = ESubItemsStatus.Error;
+                        return;
+                    }
+
                     var newSubItems = new List<IMenuItem>();
 
                     // A set, so each distinct preview image is fetched once.
