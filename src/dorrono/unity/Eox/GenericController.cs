@@ -55,6 +55,8 @@ namespace dorrono.unity.Eox {
 
         private string _currFilePath;
 
+        private int _loadCount;
+
         private ObjImportService _objImportService;
 
         public ObjImportService ObjImportService {
@@ -103,14 +105,15 @@ namespace dorrono.unity.Eox {
         }
 
         /// <summary>
-        /// Reports (error, loaded) through cb; loaded is false when the same link is already shown
-        /// or the link ends in neither .eox nor .obj, and both cases give no error.
+        /// Reports (error, loaded) through cb; loaded is false when the same link is already shown,
+        /// the link ends in neither .eox nor .obj, or a later link replaced it before it was built,
+        /// and these cases give no error.
         /// </summary>
         public void Load(string filePath, Action<Exception, bool> cb) {
             transform.localScale = new Vector3(1,1,1);
             Debug.Log("GenericController.Load(): " + filePath);
             // Skips reloading the model already shown; _currFilePath is set only after a
-            // successful load, so a failed link is tried again next time.
+            // successful load and forgotten by Clear, so a failed link is tried again next time.
             if (string.Equals(_currFilePath, filePath)) {
                 cb(null, false);
                 return;
@@ -123,6 +126,10 @@ namespace dorrono.unity.Eox {
                     try {
                         if (ex != null) {
                             throw ex;
+                        }
+                        if (!b) {
+                            cb(null, false);
+                            return;
                         }
                         // EOX models are shown with the X axis mirrored; OBJ models keep scale
                         // (1,1,1) from the start of Load.
@@ -140,6 +147,10 @@ namespace dorrono.unity.Eox {
                         if (ex != null) {
                             throw ex;
                         }
+                        if (!b) {
+                            cb(null, false);
+                            return;
+                        }
                         _currFilePath = filePath;
                         Focus();
                         cb(ex, b);
@@ -156,10 +167,15 @@ namespace dorrono.unity.Eox {
             // The cached local path arrives through the dispatcher wrapper, so LoadObj, which
             // starts a coroutine, is called from the wrapped callback instead of directly from the
             // cache service.
+            var load = _loadCount;
             ObjRemoteCacheService.GetCache(fileUrl, CallbackWrapperService.WrapDispatcher<string>((ex2, path) => {
                 try {
                     if (ex2 != null) {
                         throw ex2;
+                    }
+                    if (load != _loadCount) {
+                        cb(null, false);
+                        return;
                     }
                     LoadObj(path, cb);
                 } catch (Exception ex) {
@@ -169,22 +185,32 @@ namespace dorrono.unity.Eox {
         }
 
         /// <summary>
-        /// Public entry for a local OBJ file; the err argument from the loader is not checked, so a
-        /// failed parse still reaches the bounds code below.
+        /// Public entry for a local OBJ file; a loader error goes to cb, and a Clear or another load
+        /// before the model is built drops it.
         /// </summary>
         public void LoadObj(string filePath, Action<Exception, bool> cb) {
+            var load = _loadCount;
             var eoxObject = new EoxObject();
             var showLiveBuilding = SettingsController.GetInstance().Settings.ShowLiveBuilding;
             var nextYieldDelta = SettingsController.GetInstance().Settings.NextYieldDelta;
             StartCoroutine(OBJLoader.LoadOBJFile(filePath, showLiveBuilding, nextYieldDelta, (err, parentObject) => {
+                if (err != null) {
+                    cb(err, false);
+                    return;
+                }
+                if (load != _loadCount) {
+                    Destroy(parentObject);
+                    cb(null, false);
+                    return;
+                }
                 // A fresh EoxObject is used only as a key, with no MatClass, so ChangeMaterial
                 // never matches OBJ models.
                 _children[eoxObject] = parentObject;
                 parentObject.transform.parent = gameObject.transform;
 
-                // A default Bounds starts at the origin with zero size, so Encapsulate always
-                // includes (0,0,0) and the centre leans toward it.
-                var combinedBounds = new Bounds();
+                // Starting from a part's bounds keeps the origin out of them.
+                var firstRenderer = parentObject.GetComponentInChildren<Renderer>();
+                var combinedBounds = firstRenderer != null ? firstRenderer.bounds : new Bounds();
                 foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>()) {
                     combinedBounds.Encapsulate(componentsInChild.bounds);
                     componentsInChild.gameObject.AddComponent<BoxCollider>();
@@ -204,10 +230,15 @@ namespace dorrono.unity.Eox {
         }
 
         private void LoadEoxRemote(string fileUrl, Action<Exception, bool> cb) {
+            var load = _loadCount;
             EoxRemoteCacheService.GetCache(fileUrl, CallbackWrapperService.WrapDispatcher<string>((ex2, path) => {
                 try {
                     if (ex2 != null) {
                         throw ex2;
+                    }
+                    if (load != _loadCount) {
+                        cb(null, false);
+                        return;
                     }
                     StartCoroutine(LoadEox(path, cb));
                 } catch (Exception ex) {
@@ -218,44 +249,72 @@ namespace dorrono.unity.Eox {
 
         /// <summary>
         /// Spreads object creation over several frames, yielding after about 0.2 s of real time so
-        /// the app keeps drawing during large loads.
+        /// the app keeps drawing during large loads. A part that fails, or a Clear or another load
+        /// meanwhile, destroys what was built and reports through cb.
         /// </summary>
         private IEnumerator LoadEox(string filePath, Action<Exception, bool> cb) {
+            var load = _loadCount;
             var showLiveBuilding = SettingsController.GetInstance().Settings.ShowLiveBuilding;
             float nextYieldDelta = 0.2f;
             float nextYield = Time.realtimeSinceStartup + nextYieldDelta;
             var basePath = Path.GetDirectoryName(filePath);
             Bounds combinedBounds = new Bounds();
+            bool hasBounds = false;
             GameObject parentObject = new GameObject(Path.GetFileName(filePath));
             // When live building is off the parent stays hidden until every part is placed; it is
             // always activated at the end.
             parentObject.SetActive(showLiveBuilding);
-            foreach (EoxObject eoxObject in EoxImportService.CreatEoxObjects(filePath)) {
-                // Positions and per-part scale are multiplied by 1000; with _scaleObj at 1000, a
-                // position of (0.002, 0, 0.5) becomes (2, 0, 500).
-                Vector3 position = new Vector3(
-                    eoxObject.Position.x * _scaleObj,
-                    eoxObject.Position.y * _scaleObj,
-                    eoxObject.Position.z * _scaleObj);
-                var childObject = Instantiate(
-                    EmptyPrefab,
-                    position,
-                    eoxObject.Rotation);
-                childObject.transform.localScale = new Vector3(_scaleObj, _scaleObj, _scaleObj);
-                childObject.name = eoxObject.Id;
-                childObject.transform.parent = parentObject.transform;
+            List<EoxObject> eoxObjects;
+            try {
+                eoxObjects = EoxImportService.CreatEoxObjects(filePath);
+            } catch (Exception ex) {
+                Destroy(parentObject);
+                cb(ex, false);
+                yield break;
+            }
+            foreach (EoxObject eoxObject in eoxObjects) {
+                try {
+                    // Positions and per-part scale are multiplied by 1000; with _scaleObj at 1000, a
+                    // position of (0.002, 0, 0.5) becomes (2, 0, 500).
+                    Vector3 position = new Vector3(
+                        eoxObject.Position.x * _scaleObj,
+                        eoxObject.Position.y * _scaleObj,
+                        eoxObject.Position.z * _scaleObj);
+                    var childObject = Instantiate(
+                        EmptyPrefab,
+                        position,
+                        eoxObject.Rotation);
+                    childObject.transform.localScale = new Vector3(_scaleObj, _scaleObj, _scaleObj);
+                    childObject.name = eoxObject.Id;
+                    childObject.transform.parent = parentObject.transform;
 
-                // Parts are recorded here so ChangeMaterial can find them later by material class.
-                _children[eoxObject] = childObject;
-                MeshFilter meshFilter = childObject.GetComponent<MeshFilter>();
-                meshFilter.mesh = eoxObject.Geometry;
-                MeshRenderer meshRender = childObject.GetComponent<MeshRenderer>();
-                meshRender.material = MtlMaterialService.CreateMaterial(eoxObject.MtlMaterial);
-                Renderer renderer = childObject.GetComponent<Renderer>();
-                combinedBounds.Encapsulate(renderer.bounds);
+                    // Parts are recorded here so ChangeMaterial can find them later by material class.
+                    _children[eoxObject] = childObject;
+                    MeshFilter meshFilter = childObject.GetComponent<MeshFilter>();
+                    meshFilter.mesh = eoxObject.Geometry;
+                    MeshRenderer meshRender = childObject.GetComponent<MeshRenderer>();
+                    meshRender.material = MtlMaterialService.CreateMaterial(eoxObject.MtlMaterial);
+                    Renderer renderer = childObject.GetComponent<Renderer>();
+                    // Starting from the first part's bounds keeps the origin out of them.
+                    if (!hasBounds) {
+                        combinedBounds = renderer.bounds;
+                        hasBounds = true;
+                    }
+                    combinedBounds.Encapsulate(renderer.bounds);
+                } catch (Exception ex) {
+                    Destroy(parentObject);
+                    _children.Clear();
+                    cb(ex, false);
+                    yield break;
+                }
                 if (nextYield < Time.realtimeSinceStartup) {
                     nextYield = Time.realtimeSinceStartup + nextYieldDelta;
                     yield return nextYield;
+                    if (load != _loadCount) {
+                        Destroy(parentObject);
+                        cb(null, false);
+                        yield break;
+                    }
                 }
             }
             // Parenting happens after all parts are built, so the bounds above come from world
@@ -264,7 +323,8 @@ namespace dorrono.unity.Eox {
 
             var translateVecTemp = transform.position - combinedBounds.center;
             var translateVec = new Vector3(translateVecTemp.x, 0, translateVecTemp.z);
-            foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>()) {
+            // The parent may still be hidden, so hidden parts are included.
+            foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>(true)) {
                 componentsInChild.gameObject.transform.position += translateVecTemp;
             }
             parentObject.transform.position += new Vector3(0, -translateVecTemp.y, 0);
@@ -303,8 +363,8 @@ namespace dorrono.unity.Eox {
         }
 
         /// <summary>
-        /// Forgets the part map together with the model, so ChangeMaterial after Clear changes
-        /// nothing.
+        /// Forgets the part map and the shown link together with the model, so ChangeMaterial after
+        /// Clear changes nothing, and makes a load still running drop its model.
         /// </summary>
         public void Clear() {
             if (GenericObject != null) {
@@ -312,6 +372,8 @@ namespace dorrono.unity.Eox {
                 GenericObject = null;
             }
             _children.Clear();
+            _currFilePath = null;
+            _loadCount++;
         }
 
         /// <summary>
