@@ -81,6 +81,30 @@ namespace Tests
         }
 
         [Fact]
+        public void FitAndLimitScalesComeFromTheModelsOwnSizeAndTheSideItFits()
+        {
+            World.NewSession();
+            var model = new GameObject("box");
+            model.AddComponent<MeshFilter>().mesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(2, 2, 2)) };
+            model.AddComponent<MeshRenderer>();
+            model.transform.position = Camera.main.transform.position + new Vector3(0, 0, 11);
+            var service = new ScaleService();
+            var fit = Mathf.Tan(Camera.main.fieldOfView * Mathf.PI / 360) * 10;
+
+            Assert.Equal(fit, service.GetOptScale(model), 3);
+            Assert.Equal(fit, service.GetAspectScale(model), 3);
+            Host.SetScreenSize(720, 1280);
+            try
+            {
+                Assert.Equal(fit * 720 / 1280, service.GetAspectScale(model), 3);
+            }
+            finally
+            {
+                Host.SetScreenSize(1280, 720);
+            }
+        }
+
+        [Fact]
         public void PinchZoomsTheFreeCameraWhichLooksAtTheModel()
         {
             var session = World.WithTable();

@@ -50,9 +50,8 @@ namespace dorrono.unity.Lib{
             }
 
             Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
-            // The default Bounds is centred at the origin, so the combined box always contains the
-            // world origin.
-            Bounds combinedBounds = new Bounds();
+            // Starting from the first renderer's bounds keeps the world origin out of the box.
+            Bounds combinedBounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
 
             foreach (Renderer r in renderers) {
                 combinedBounds.Encapsulate(r.bounds);
@@ -88,7 +87,7 @@ namespace dorrono.unity.Lib{
             }
 
             Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
-            Bounds combinedBounds = new Bounds();
+            Bounds combinedBounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
 
             foreach (Renderer r in renderers) {
                 combinedBounds.Encapsulate(r.bounds);
@@ -108,9 +107,9 @@ namespace dorrono.unity.Lib{
             distance -= sizes.z / 2.0f;
 
             float fov = cam.fieldOfView * Mathf.PI / 360.0f;
-            if (!isHorizontal) {
-                // Dividing by the aspect only approximates the horizontal half-angle.
-                fov /= cam.aspect;
+            if (isHorizontal) {
+                // Fitting the width takes the horizontal half-angle.
+                fov = Mathf.Atan(Mathf.Tan(fov) * cam.aspect);
             }
             float vHeight = Mathf.Tan(fov) * distance;
             float vHeight2 = vHeight / objSize;
