@@ -56,7 +56,7 @@ namespace Tests
 
             var parts = obj.CreateMeshDataList();
 
-            Assert.Equal(new[] { "g front", "g back", "green" }, parts.Select(p => p.id));
+            Assert.Equal(new[] { "front", "back", "green" }, parts.Select(p => p.id));
             Assert.Equal(new[] { "red", "blue", "green" }, parts.Select(p => p.materialId));
             Assert.Equal(new[] { 0f, 1f, 1f, 0f, 1f, 0f }, parts[0].tvertices.Select(v => v.x));
             Assert.Equal(new[] { 0f, 0f, 1f, 0f, 1f, 1f }, parts[0].tvertices.Select(v => v.y));
@@ -68,6 +68,21 @@ namespace Tests
             parts = obj.CreateMeshDataList();
             Assert.Equal(2, parts.Count);
             Assert.Equal(new[] { 0f, 1f, 0f, 5f, 6f, 5f }, parts.SelectMany(p => p.tvertices).Select(v => v.x));
+        }
+
+        [Fact]
+        public void ConvertingAgainRewritesThePartFilesAndMeshDataKeepsItsUvAndNormalFlags()
+        {
+            var folder = new TempFolder().Path;
+            var obj = Write(folder, "model.obj", "g part\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+            new ObjConvertService().ConvertObjToEox(obj);
+            var part = File.ReadAllText(Path.Combine(folder, "part.obj"));
+            new ObjConvertService().ConvertObjToEox(obj);
+            Assert.Equal(part, File.ReadAllText(Path.Combine(folder, "part.obj")));
+
+            var data = new MeshData(3, true, true);
+            Assert.True(data.hasUvs);
+            Assert.True(data.hasNormals);
         }
 
         [Fact]

@@ -121,7 +121,7 @@ namespace dorrono.unity.Obj
                         buffer.PushObject(p[1].Trim());
                         break;
                     case G:
-                        buffer.PushGroup(line.Trim());
+                        buffer.PushGroup(line.Trim().Substring(G.Length).Trim());
                         break;
                     case V:
                         buffer.PushVertex(new Vector3(cf(p[1]), cf(p[2]), cf(p[3])));

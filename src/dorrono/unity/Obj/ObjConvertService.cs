@@ -57,6 +57,7 @@ namespace dorrono.unity.Obj
             bool inspectingObjects = false;
 
             StreamWriter objStream = null;
+            HashSet<string> objFilePaths = new HashSet<string>();
             foreach (string line in lines)
             {
                 if (line.StartsWith("g "))
@@ -67,7 +68,7 @@ namespace dorrono.unity.Obj
                         objStream.Close();
                     }
                     inspectingObjects = true;
-                    string objectId = Regex.Replace(line, "g ", string.Empty);
+                    string objectId = Regex.Replace(line, "^g ", string.Empty);
                     string objFileName = objectId + ".obj";
                     string objFilePath = ResolveInBaseDir(basePath, objFileName);
                     writer.WriteStartElement("eoxObject");
@@ -90,13 +91,15 @@ namespace dorrono.unity.Obj
                     writer.WriteAttributeString("path", objFileName);
                     writer.WriteEndElement();
 
-                    objStream = File.AppendText(objFilePath);
+                    // A file is rewritten when first met in this conversion and appended to after.
+                    objStream = objFilePaths.Add(objFilePath)
+                        ? File.CreateText(objFilePath) : File.AppendText(objFilePath);
                 }
                 if (inspectingObjects)
                 {
                     if (line.StartsWith("usemtl"))
                     {
-                        string matId = Regex.Replace(line, "usemtl ", string.Empty);
+                        string matId = Regex.Replace(line, "^usemtl ", string.Empty);
                         writer.WriteStartElement("material");
                         writer.WriteAttributeString("ID", matId);
                         writer.WriteAttributeString("matClass", matId);

@@ -57,6 +57,8 @@ namespace dorrono.unity.Obj
 
 		public MeshData(int iMaxIdx, bool hasUvs, bool hasNormals)
 		{
+			this.hasUvs = hasUvs;
+			this.hasNormals = hasNormals;
 			this.tvertices = new Vector3[iMaxIdx];
 			if (hasUvs)
 			{
