@@ -33,9 +33,9 @@ namespace dorrono.unity.Eox {
         private void Update() {
             try {
                 if (Application.platform == RuntimePlatform.Android) {
-                    using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
-                        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-                        AndroidJavaObject intent = jo.Call<AndroidJavaObject>("getIntent");
+                    using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                    using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+                    using (AndroidJavaObject intent = jo.Call<AndroidJavaObject>("getIntent")) {
                         if (intent != null) {
                             // getDataString is null when the activity was opened without a link;
                             // Load then throws on Replace and the warning below logs it.
