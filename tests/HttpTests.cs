@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Assets.Scripts.Api.Dorrono360;
 using dorrono.unity.Api.Dorrono360.Models;
@@ -67,6 +68,28 @@ namespace Tests
         }
 
         [Fact]
+        public void RequestServiceGivesUpOnABodyThatStopsMidway()
+        {
+            World.UseProxy(FreePort(out var stalling));
+            TcpClient client = null;
+            stalling.BeginAcceptTcpClient(ar =>
+            {
+                client = stalling.EndAcceptTcpClient(ar);
+                client.GetStream().Read(new byte[4096], 0, 4096);
+                var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\nabc");
+                client.GetStream().Write(head, 0, head.Length);
+            }, null);
+            Exception error = null;
+            new RequestService().Async(new Request().Get(World.Demo + "getCatalogList.php").SetTimeout(2000), (ex, res) => error = ex);
+
+            Assert.True(World.Await(() => error != null));
+            stalling.Stop();
+            client.Dispose();
+            _ = World.Server;
+            Assert.IsAssignableFrom<IOException>(error);
+        }
+
+        [Fact]
         public void RequestSyncAndASyncReturnTheBody()
         {
             _ = World.Server;
@@ -78,6 +101,43 @@ namespace Tests
 
             Assert.Equal(expected, request.Sync().Content);
             Assert.Equal(expected, asyncResponse.Content);
+        }
+
+        [Fact]
+        public void RequestSyncAndASyncSendTheirMethodAndHeaders()
+        {
+            _ = World.Server;
+            var token = Guid.NewGuid().ToString("N");
+            var request = new Request().Post(World.Demo + "getCatalogList.php").Body("a=1").Set("X-Token", token);
+            Response asyncResponse = null;
+
+            request.ASync((ex, res) => asyncResponse = res);
+
+            Assert.Equal(asyncResponse.Content, request.Sync().Content);
+            Assert.Equal(2, World.Server.Requests.Count(r => r == "POST /demo/getCatalogList.php X-Token: " + token));
+        }
+
+        [Fact]
+        public void FileDownloadReplacesAnEarlierCopy()
+        {
+            _ = World.Server;
+            var file = Path.Combine(World.NewDataPath(), "wood.png");
+            File.WriteAllText(file, "old");
+            Exception error = null;
+            Response saved = null;
+            var request = new Request().Get(World.Demo + "images/wood.png").SetResponseContentHandler(new ResponseFileContentHandler(file));
+            new RequestService().Async(request, (ex, res) => { error = ex; saved = res; });
+
+            Assert.True(World.Await(() => error != null || saved != null));
+            Assert.Null(error);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(World.Data, "images", "wood.png")), File.ReadAllBytes(file));
+            Assert.False(File.Exists(file + ".tmpx"));
+        }
+
+        [Fact]
+        public void WebRequestStateSizesItsBufferByItsRequest()
+        {
+            Assert.Equal(16, new WebRequestState(new Request { BufferSize = 16 }).BufferRead.Length);
         }
 
         [Fact]

@@ -96,13 +96,29 @@ namespace dorrono.unity.Request
             return this;
         }
 
+        private HttpWebRequest CreateWebRequest()
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Uri);
+            foreach (var header in Header)
+            {
+                request.Headers[header.Key] = header.Value;
+            }
+            request.Timeout = Timeout;
+            request.Method = Method.ToString();
+            if (BodyWriter != null)
+            {
+                RequestBodyHandler.WriteBody(request, this);
+            }
+            return request;
+        }
+
         public void ASync(Action<Exception, Response> cb)
         {
             StreamReader streamReader = null;
             WebResponse response = null;
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Uri);
+                HttpWebRequest request = CreateWebRequest();
                 response = request.GetResponse();
                 Stream dataStream = response.GetResponseStream();
                 streamReader = new StreamReader(dataStream);
@@ -137,7 +153,7 @@ namespace dorrono.unity.Request
             WebResponse response = null;
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Uri);
+                HttpWebRequest request = CreateWebRequest();
                 response = request.GetResponse();
                 Stream dataStream = response.GetResponseStream();
                 streamReader = new StreamReader(dataStream);

@@ -3,6 +3,7 @@ using System;
 using System.Net.Security;
 using System.IO;
 using System.Net;
+using System.Threading;
 using System.Security.Cryptography.X509Certificates;
 
 namespace dorrono.unity.Request
@@ -115,6 +116,7 @@ namespace dorrono.unity.Request
                 state.WebResponseStream = responseStream;
                 // Read first chunk into buffer
                 IAsyncResult result = (IAsyncResult)responseStream.BeginRead(state.BufferRead, 0, (int)state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
+                ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(ReadTimeoutCallback), state, state.Request.Timeout, true);
             }
             catch (Exception ex)
             {
@@ -146,6 +148,7 @@ namespace dorrono.unity.Request
                     state.Request.ResponseContentHandler.AddBytes(state.BufferRead, bytesRead, state.Request);
                     // get the next chunk
                     IAsyncResult result = (IAsyncResult)responseStream.BeginRead(state.BufferRead, 0, (int)state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
+                    ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(ReadTimeoutCallback), state, state.Request.Timeout, true);
                 }
                 else
                 {
@@ -165,9 +168,22 @@ namespace dorrono.unity.Request
                 {
                     state.Callback(ex, null);
                 }
+                responseStream.Close();
             }
             finally
             {
+            }
+        }
+
+        /// <summary>
+        /// The web request's Timeout does not reach reads of the response stream, so a read still
+        /// pending after it closes the stream, which ends the read with an error.
+        /// </summary>
+        private void ReadTimeoutCallback(object state, bool timedOut)
+        {
+            if (timedOut)
+            {
+                ((WebRequestState)state).WebResponseStream.Close();
             }
         }
     }

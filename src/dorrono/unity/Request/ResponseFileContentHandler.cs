@@ -39,7 +39,7 @@ namespace dorrono.unity.Request
         public string GetContent()
         {
             this.FileStream.Close();
-            File.Move(_fileNameTmp, _fileName);
+            File.Move(_fileNameTmp, _fileName, true);
             return _fileName;
         }
     }

@@ -22,7 +22,7 @@ namespace dorrono.unity.Request
         }
         public HttpWebRequest WebRequest { get; set; }
         public Stream WebResponseStream { get; set; }
-        public Request Request { get; set; }
+        public Request Request { get { return _request; } set { _request = value; } }
         public Action<Exception, Response> Callback { get; internal set; }
     }
 }
