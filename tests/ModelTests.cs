@@ -178,6 +178,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ObjCacheFetchesTheMtlAndTexturesOfAFileNamedWithHyphensAndDots()
+        {
+            var served = new TempFolder().Path;
+            Write(served, Path.Combine("lamp", "desk-lamp.v2.obj"), "mtllib desk-lamp.mtl\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+            Write(served, Path.Combine("lamp", "desk-lamp.mtl"), "newmtl m\nmap_Kd desk-lamp.png\n");
+            Write(served, Path.Combine("lamp", "desk-lamp.png"), "png");
+            World.NewDataPath();
+            var server = World.ServeFrom(served);
+            Exception error = null;
+            string obj = null;
+            new ObjRemoteCacheService().GetCache(World.Demo + "lamp/desk-lamp.v2.obj", (ex, file) => { error = ex; obj = file ?? ""; });
+            Assert.True(World.Await(() => obj != null));
+            server.Stop();
+            _ = World.Server;
+
+            Assert.Null(error);
+            Assert.Equal("desk-lamp.v2.obj", Path.GetFileName(obj));
+            Assert.Equal("png", File.ReadAllText(Path.Combine(Path.GetDirectoryName(obj), "desk-lamp.png")));
+        }
+
+        [Fact]
         public void CacheServicesRefuseNamesOutsideTheirFolder()
         {
             var served = new TempFolder().Path;

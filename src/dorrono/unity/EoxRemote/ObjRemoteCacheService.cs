@@ -60,7 +60,7 @@ namespace dorrono.unity.EoxRemote{
         }
 
         private string GetBaseUrl(string fileUrl) {
-            Match m = Regex.Match(fileUrl, @"(.*?)(\w*\.obj)$", RegexOptions.IgnoreCase);
+            Match m = Regex.Match(fileUrl, @"(.*?)([^/]*\.obj)$", RegexOptions.IgnoreCase);
             if(!m.Success) {
             	throw new Exception("TODO: ObjRemoteCacheService::GetBaseUrl(): wrong pattern: " + fileUrl);
             }
@@ -243,17 +243,15 @@ namespace dorrono.unity.EoxRemote{
                 foreach(var stringToProcess in files) {
                   CopySubFile(stringToProcess, baseUrl, cacheFolder, (ex, res) => {
                       // After the first failure, later results are ignored, so cb is not called a
-                      // second time.
-                      if (!failure) {
-                          if (ex != null) {
-                              failure = true;
-                              UnityEngine.Debug.Log("ObjRemoteCacheService::CopySubFiles() FAILURE" + ex);
-                              cb(ex, null);
-                          }
-                          else {
-                              // The lock guards the decrement only. The failure flag is read and
-                              // set outside it.
-                              lock (_lockIJobs) {
+                      // second time. The lock guards the failure flag and the count together.
+                      lock (_lockIJobs) {
+                          if (!failure) {
+                              if (ex != null) {
+                                  failure = true;
+                                  UnityEngine.Debug.Log("ObjRemoteCacheService::CopySubFiles() FAILURE" + ex);
+                                  cb(ex, null);
+                              }
+                              else {
                                   iJobs--;
                                   UnityEngine.Debug.Log("ObjRemoteCacheService::CopySubFiles() iJobs--:" + iJobs);
                                   if (iJobs == 0) {
