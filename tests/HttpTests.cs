@@ -289,5 +289,18 @@ namespace Tests
             _ = World.Server;
             Assert.NotNull(error);
         }
+
+        [Fact]
+        public void FailedCoRequestForAMissingCategoryCallsBackWithItsError()
+        {
+            var session = World.NewSession();
+            var api = new Dorrono360ApiCo { BaseUrl = new Uri("http://data.catalog-host.example/demo") };
+            Exception error = null;
+            bool called = false;
+            session.Scene.MainController.StartCoroutine(api.GetCatalogItemList("demo", "none", (ex, list) => { error = ex; called = true; }));
+
+            Assert.True(World.Await(() => called));
+            Assert.NotNull(error);
+        }
     }
 }

@@ -25,10 +25,10 @@ namespace Assets.Scripts.Api.Dorrono360
 		public void GetCatalogItemList(string catalog, string category, Action<Exception, List<CatalogItem>> callback)
 		{
 			string url = this.BaseUrl.ToString() + "/getCategory.php";
-			// Values go in as given, e.g. "chairs" and "red" give
-			// getCategory.php?catalog=chairs&category=red.
-			url += "?catalog=" + catalog;
-			url += "&category=" + category;
+			// Values are escaped, e.g. "chairs" and "red & blue" give
+			// getCategory.php?catalog=chairs&category=red%20%26%20blue.
+			url += "?catalog=" + Uri.EscapeDataString(catalog);
+			url += "&category=" + Uri.EscapeDataString(category);
 			Request req = new Request().Get(url);
 			this.RequestService.Async(req, RequestJsonHelper.CreateResponseListCallback<CatalogItem>(req, callback));
 		}

@@ -23,30 +23,36 @@ namespace Assets.Scripts.Api.Dorrono360
 		public IEnumerator GetCatalogList(Action<Exception, List<Catalog>> callback)
 		{
 			string url = this.BaseUrl.ToString() + "/getCatalogList.php";
-			var req = UnityWebRequest.Get(url);
-			// Suspends the coroutine until the download ends, so the handler sees a finished
-			// request.
-			yield return req.Send();
-			UnityWebRequestHelper.ProcessRequestList<Catalog>(req, callback);
+			using (var req = UnityWebRequest.Get(url))
+			{
+				// Suspends the coroutine until the download ends, so the handler sees a finished
+				// request.
+				yield return req.Send();
+				UnityWebRequestHelper.ProcessRequestList<Catalog>(req, callback);
+			}
 		}
 
 		public IEnumerator GetCatalogItemList(string catalog, string category, Action<Exception, List<CatalogItem>> callback)
 		{
 			string url = this.BaseUrl.ToString() + "/getCategory.php";
-			url += "?catalog=" + catalog;
-			url += "&category=" + category;
-			var req = UnityWebRequest.Get(url);
-			yield return req.Send();
-			UnityWebRequestHelper.ProcessRequestList<CatalogItem>(req, callback);
+			url += "?catalog=" + Uri.EscapeDataString(catalog);
+			url += "&category=" + Uri.EscapeDataString(category);
+			using (var req = UnityWebRequest.Get(url))
+			{
+				yield return req.Send();
+				UnityWebRequestHelper.ProcessRequestList<CatalogItem>(req, callback);
+			}
 		}
 
 		public IEnumerator GetConfigParamList(string url, Action<Exception, List<ConfigParam>> callback)
 		{
 			Request request = new Request().Get(url);
 			// The URL is used as given, without BaseUrl.
-			var req = UnityWebRequest.Get(url);
-			yield return req.Send();
-			UnityWebRequestHelper.ProcessRequestList<ConfigParam>(req, callback);
+			using (var req = UnityWebRequest.Get(url))
+			{
+				yield return req.Send();
+				UnityWebRequestHelper.ProcessRequestList<ConfigParam>(req, callback);
+			}
 		}
 
 	}

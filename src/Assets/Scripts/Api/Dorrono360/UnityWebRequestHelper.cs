@@ -13,7 +13,7 @@ namespace Assets.Scripts.Api.Dorrono360
 	{
 		public static void ProcessRequest<T>(UnityWebRequest req, System.Action<Exception, T> cb)
 		{
-			if (req.isError)
+			if (req.isError || req.isHttpError)
 			{
 				Exception ex = new Exception(req.error);
 				Debug.LogError("UnityWebRequestHelper.ProcessRequest<T>() Exception: " + ex);
@@ -29,7 +29,7 @@ namespace Assets.Scripts.Api.Dorrono360
 
 		public static void ProcessRequestArray<T>(UnityWebRequest req, System.Action<Exception, T[]> cb)
 		{
-			if (req.isError)
+			if (req.isError || req.isHttpError)
 			{
 				Exception ex = new Exception(req.error);
 				Debug.LogError("UnityWebRequestHelper.ProcessRequest<T>() Exception: " + ex);
@@ -45,7 +45,7 @@ namespace Assets.Scripts.Api.Dorrono360
 
 		public static void ProcessRequestList<T>(UnityWebRequest req, System.Action<Exception, List<T>> cb)
 		{
-			if (req.isError)
+			if (req.isError || req.isHttpError)
 			{
 				Exception ex = new Exception(req.error);
 				Debug.LogError("UnityWebRequestHelper.ProcessRequestList<T>() Exception: " + ex);
