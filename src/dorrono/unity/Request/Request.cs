@@ -96,7 +96,7 @@ namespace dorrono.unity.Request
             return this;
         }
 
-        private HttpWebRequest CreateWebRequest()
+        internal HttpWebRequest CreateWebRequest()
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Uri);
             foreach (var header in Header)

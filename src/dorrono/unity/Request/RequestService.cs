@@ -45,21 +45,11 @@ namespace dorrono.unity.Request
                 {
                     middleware(req);
                 }
-                HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(req.Uri);
-                foreach (var header in req.Header)
-                {
-                    request.Headers[header.Key] = header.Value;
-                }
-                request.Timeout = req.Timeout;
-                request.Method = req.Method.ToString();
+                HttpWebRequest request = req.CreateWebRequest();
                 WebRequestState webRequestState = new WebRequestState(req);
                 webRequestState.Request = req;
                 webRequestState.WebRequest = request;
                 webRequestState.Callback = cb;
-                if (req.BodyWriter != null)
-                {
-                    req.RequestBodyHandler.WriteBody(request, req);
-                }
                 IAsyncResult result = (IAsyncResult)request.BeginGetResponse(new AsyncCallback(WebResponseCallback), webRequestState);
             }
             catch (Exception ex)
