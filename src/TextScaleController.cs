@@ -9,16 +9,14 @@ public class TextScaleController : MonoBehaviour
 
 	private void Start()
 	{
-		float num = (float)Screen.width / this.origW;
-		float num2 = (float)Screen.height / this.origH;
-		GUIText[] array = UnityEngine.Object.FindObjectsOfType<GUIText>();
-		GUIText[] array2 = array;
-		foreach (GUIText gUIText in array2)
+		float widthScale = Screen.width / this.origW;
+		float heightScale = Screen.height / this.origH;
+		foreach (GUIText guiText in UnityEngine.Object.FindObjectsOfType<GUIText>())
 		{
-			Vector2 pixelOffset = gUIText.pixelOffset;
-			int fontSize = gUIText.fontSize;
-			gUIText.pixelOffset = new Vector2(pixelOffset.x * num, pixelOffset.y * num2);
-			gUIText.fontSize = (int)((float)fontSize * num);
+			Vector2 pixelOffset = guiText.pixelOffset;
+			int fontSize = guiText.fontSize;
+			guiText.pixelOffset = new Vector2(pixelOffset.x * widthScale, pixelOffset.y * heightScale);
+			guiText.fontSize = (int)(fontSize * widthScale);
 		}
 	}
 }
