@@ -32,7 +32,7 @@ namespace dorrono.unity.Lib
 			try
 			{
 				Texture2D texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
-				texture.ReadPixels(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), 0, 0);
+				texture.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
 				texture.Apply();
 				string tempDir = Path.Combine(Application.persistentDataPath, "Temp");
 				string path = Path.Combine(tempDir, "ScreenShots");
@@ -46,16 +46,16 @@ namespace dorrono.unity.Lib
 				}
 				byte[] bytes = texture.EncodeToPNG();
 				Destroy(texture);
-				string text = Path.Combine(path, DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
-				File.WriteAllBytes(text, bytes);
-				Debug.Log("ShareImageController.ShareScreenshot() destination: " + text);
+				string screenshotPath = Path.Combine(path, DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
+				File.WriteAllBytes(screenshotPath, bytes);
+				Debug.Log("ShareImageController.ShareScreenshot() destination: " + screenshotPath);
 				Debug.Log("ShareImageController.ShareScreenshot() UNITY_ANDROID ");
 
 				var sIntent = new AndroidJavaClass ("android.content.Intent");
 				AndroidJavaObject intentObject = new AndroidJavaObject ("android.content.Intent");
 				intentObject.Call<AndroidJavaObject> ("setAction", sIntent.GetStatic<string> ("ACTION_SEND"));
 				var uri = new AndroidJavaClass ("android.net.Uri");
-				var uObject = uri.CallStatic<AndroidJavaObject>("parse", "file://" + text);
+				var uObject = uri.CallStatic<AndroidJavaObject>("parse", "file://" + screenshotPath);
 				intentObject.Call<AndroidJavaObject>("putExtra",sIntent.GetStatic<string>("EXTRA_STREAM"),uObject);
 				intentObject.Call<AndroidJavaObject>("setType", "image/png");
 				AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");

@@ -31,7 +31,7 @@ namespace dorrono.unity.Lib
 
 		public void Toggle()
 		{
-			EnableableTrackableEventHandler component = UnityEngine.Object.FindObjectOfType<EnableableTrackableEventHandler>();
+			EnableableTrackableEventHandler trackableEventHandler = UnityEngine.Object.FindObjectOfType<EnableableTrackableEventHandler>();
 			if (this.MainCamera == null || this.ArCameraInner == null)
 			{
 				Debug.LogError("ToggleCameraController.Toggle(): Set the GameObjects");
@@ -41,19 +41,19 @@ namespace dorrono.unity.Lib
 				this.MainCamera.transform.position = this.ArCamera.transform.position;
 				this.MainCamera.transform.rotation = this.ArCamera.transform.rotation;
 				this.MainCamera.transform.localScale = this.ArCamera.transform.localScale;
-				Camera component2 = this.MainCamera.GetComponent<Camera>();
-				Camera component3 = this.ArCameraInner.GetComponent<Camera>();
-				component2.fieldOfView = component3.fieldOfView;
+				Camera mainCamera = this.MainCamera.GetComponent<Camera>();
+				Camera arCamera = this.ArCameraInner.GetComponent<Camera>();
+				mainCamera.fieldOfView = arCamera.fieldOfView;
 				this.MainCamera.SetActive(true);
 				this.ArCameraInner.SetActive(false);
-				component.SetIsArEnabled(false);
+				trackableEventHandler.SetIsArEnabled(false);
 				this.Focus();
 			}
 			else if (!this.ArCameraInner.activeSelf)
 			{
 				this.MainCamera.SetActive(false);
 				this.ArCameraInner.SetActive(true);
-				component.SetIsArEnabled(true);
+				trackableEventHandler.SetIsArEnabled(true);
 				this.Focus();
 			}
 		}
@@ -62,9 +62,8 @@ namespace dorrono.unity.Lib
 		{
 			Debug.Log("ToggleCameraController.Focus()");
 			ScaleService scaleService = new ScaleService();
-			GenericController componentInChildren = TargetManager.Instance.CurrentTarget.GetComponentInChildren<GenericController>();
-			GameObject gameObject = componentInChildren.gameObject;
-			scaleService.Focus(gameObject);
+			GenericController genericController = TargetManager.Instance.CurrentTarget.GetComponentInChildren<GenericController>();
+			scaleService.Focus(genericController.gameObject);
 		}
 	}
 }
