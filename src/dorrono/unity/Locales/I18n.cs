@@ -31,11 +31,11 @@ namespace dorrono.unity.Locales
 			I18nStrings result = null;
 			try
 			{
-				string text = "Locales/" + locale;
-				TextAsset textAsset = UnityEngine.Resources.Load(text) as TextAsset;
+				string resourcePath = "Locales/" + locale;
+				TextAsset textAsset = UnityEngine.Resources.Load(resourcePath) as TextAsset;
 				if (textAsset == null)
 				{
-					throw new Exception("Missing translation resource " + text);
+					throw new Exception("Missing translation resource " + resourcePath);
 				}
 				result = JsonUtility.FromJson<I18nStrings>(textAsset.text);
 			}
@@ -48,17 +48,17 @@ namespace dorrono.unity.Locales
 
 		public static string __(string key)
 		{
-			string text = I18n._translations != null && !string.IsNullOrEmpty(I18n._translations[key]) ? I18n._translations[key] : null;
-			if (text == null)
+			string translation = I18n._translations != null && !string.IsNullOrEmpty(I18n._translations[key]) ? I18n._translations[key] : null;
+			if (translation == null)
 			{
 				if (I18n._defaultTranslations == null)
 				{
 					I18n._defaultTranslations = I18n.ReadTranslations(I18n._defaultLocale);
 				}
-				text = ((I18n._defaultTranslations == null || string.IsNullOrEmpty(I18n._defaultTranslations[key])) ? null : I18n._defaultTranslations[key]);
+				translation = ((I18n._defaultTranslations == null || string.IsNullOrEmpty(I18n._defaultTranslations[key])) ? null : I18n._defaultTranslations[key]);
 			}
-			Debug.Log("I18n.__(): " + key + " -> " + text);
-			return text;
+			Debug.Log("I18n.__(): " + key + " -> " + translation);
+			return translation;
 		}
 	}
 }

@@ -47,8 +47,7 @@ namespace dorrono.unity.Locales
 			}
 			else
 			{
-				SystemLanguage systemLanguage = Application.systemLanguage;
-				switch (systemLanguage)
+				switch (Application.systemLanguage)
 				{
 				case SystemLanguage.Arabic:
 					this.SetLanguage("ar");

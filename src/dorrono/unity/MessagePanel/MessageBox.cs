@@ -24,9 +24,9 @@ public static class MessageBox
 	{
 		if (ex is WebException && (ex as WebException).Response is HttpWebResponse)
 		{
-			WebException ex2 = ex as WebException;
-			HttpWebResponse httpWebResponse = ex2.Response as HttpWebResponse;
-			Show(string.Format(I18n.__("ErrorNetworkMsgBoxTitle"), (int)httpWebResponse.StatusCode), string.Format(I18n.__("ErrorNetworkMsgBoxBody"), (int)httpWebResponse.StatusCode, httpWebResponse.StatusDescription, ex2.Response.ResponseUri), ex);
+			WebException webException = ex as WebException;
+			HttpWebResponse httpWebResponse = webException.Response as HttpWebResponse;
+			Show(string.Format(I18n.__("ErrorNetworkMsgBoxTitle"), (int)httpWebResponse.StatusCode), string.Format(I18n.__("ErrorNetworkMsgBoxBody"), (int)httpWebResponse.StatusCode, httpWebResponse.StatusDescription, webException.Response.ResponseUri), ex);
 		}
 		else
 		{
@@ -36,12 +36,12 @@ public static class MessageBox
 
 	public static void Show(string title, string body, Exception ex)
 	{
-		string text = body;
+		string message = body;
 		if (SettingsController.GetInstance().Settings.ShowExceptionsInMsgBox)
 		{
-			text = text + "\n\n" + ex;
+			message = message + "\n\n" + ex;
 		}
-		Show(title, text);
+		Show(title, message);
 	}
 }
 

@@ -53,8 +53,7 @@ namespace dorrono.unity.MessagePanel
 			{
 				this.MessagePanel.SetActive(true);
 			}
-			Scrollbar[] componentsInChildren = GetComponentsInChildren<Scrollbar>();
-			foreach (Scrollbar scrollbar in componentsInChildren)
+			foreach (Scrollbar scrollbar in GetComponentsInChildren<Scrollbar>())
 			{
 				scrollbar.value = 1f;
 			}
