@@ -9,21 +9,21 @@ namespace dorrono.unity.Obj
 	{
 		public HashSet<string> FindMaterialsInMatlibFile(string matlibFile)
 		{
-			HashSet<string> hashSet = new HashSet<string>();
-			string s = null;
+			HashSet<string> materialFiles = new HashSet<string>();
+			string line = null;
 			using (FileStream fileStream = new FileStream(matlibFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			{
 				using (StreamReader streamReader = new StreamReader(fileStream, Encoding.UTF8, true, 128))
 				{
-					while ((s = streamReader.ReadLine()) != null)
+					while ((line = streamReader.ReadLine()) != null)
 					{
-						Match match = Regex.Match(s, "^(map_Kd|map_Ka) (.*)$");
+						Match match = Regex.Match(line, "^(map_Kd|map_Ka) (.*)$");
 						if (match.Success)
 						{
-							hashSet.Add(match.Groups[2].Value);
+							materialFiles.Add(match.Groups[2].Value);
 						}
 					}
-					return hashSet;
+					return materialFiles;
 				}
 			}
 		}
