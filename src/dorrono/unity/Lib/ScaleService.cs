@@ -8,22 +8,22 @@ namespace dorrono.unity.Lib{
         /// object's last child.
         /// </summary>
         public void Focus(GameObject obj) {
-            GameObject obj1 = null;
+            GameObject cameraObject = null;
 
             if(Camera.main != null) {
-                obj1 = Camera.main.gameObject;
+                cameraObject = Camera.main.gameObject;
             }
 
-            if (obj1 != null && obj1.GetComponentInParent<global::Vuforia.VuforiaBehaviour>() != null) {
-                obj1 = obj1.transform.parent.gameObject;
+            if (cameraObject != null && cameraObject.GetComponentInParent<global::Vuforia.VuforiaBehaviour>() != null) {
+                cameraObject = cameraObject.transform.parent.gameObject;
             }
 
-            if (obj1 != null) {
-                obj1.transform.position = new Vector3(0.0f, 200.0f, -2000.0f);
-                obj1.transform.rotation = Quaternion.identity;
+            if (cameraObject != null) {
+                cameraObject.transform.position = new Vector3(0.0f, 200.0f, -2000.0f);
+                cameraObject.transform.rotation = Quaternion.identity;
 
                 // obj must have at least one child.
-                obj1.transform.LookAt(obj.transform.GetChild(obj.transform.childCount - 1), Vector3.up);
+                cameraObject.transform.LookAt(obj.transform.GetChild(obj.transform.childCount - 1), Vector3.up);
             }
         }
 
@@ -46,7 +46,7 @@ namespace dorrono.unity.Lib{
         public float GetOptScale(GameObject obj) {
 
             if (obj == null) {
-                return 1.0f; ;
+                return 1.0f;
             }
 
             Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
@@ -62,7 +62,6 @@ namespace dorrono.unity.Lib{
             float sizesMax = Mathf.Max(sizes.x, Mathf.Max(sizes.y, sizes.z));
 
             float objSize = sizesMax / 2.0f;
-            int minScreenSize = Mathf.Min(Screen.width, Screen.height);
             float distance = Vector3.Distance(obj.transform.position, cam.transform.position);
             distance -= objSize;
 
@@ -73,17 +72,14 @@ namespace dorrono.unity.Lib{
             // The result is the half-height visible at the object's near face divided by the
             // object's half-size. With a distance of 10 and a half-size of 2 at 60 degrees, this
             // gives 0.577 * 10 / 2, about 2.9.
-            float vHeight2 = vHeight / objSize;
-            float scaleFactor = vHeight2;
-
-            return scaleFactor;
+            return vHeight / objSize;
 
         }
 
         public float GetAspectScale(GameObject obj) {
 
             if (obj == null) {
-                return 1.0f; ;
+                return 1.0f;
             }
 
             Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
@@ -101,7 +97,6 @@ namespace dorrono.unity.Lib{
             Camera cam = Camera.main;
 
             float objSize = (isHorizontal ? sizes.x : sizes.y) / 2.0f;
-            int screenSize = isHorizontal ? Screen.width : Screen.height;
 
             float distance = Vector3.Distance(obj.transform.position, cam.transform.position);
             distance -= sizes.z / 2.0f;
@@ -112,10 +107,7 @@ namespace dorrono.unity.Lib{
                 fov = Mathf.Atan(Mathf.Tan(fov) * cam.aspect);
             }
             float vHeight = Mathf.Tan(fov) * distance;
-            float vHeight2 = vHeight / objSize;
-            float scaleFactor = vHeight2;
-
-            return scaleFactor;
+            return vHeight / objSize;
 
         }
 
