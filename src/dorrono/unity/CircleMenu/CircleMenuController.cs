@@ -148,21 +148,9 @@ namespace dorrono.unity.CircleMenu
                 height = Screen.height;
             }
 
-            float orgW = rt.sizeDelta.x;
-            float orgH = rt.sizeDelta.y;
-            float orgX = rt.position.x;
-            float orgY = rt.position.y;
-
-
-            // Only sizeDelta is changed; the orig and new position values are read but not used.
             float min = Math.Min(width, height);
             rt.sizeDelta = new Vector2(rt.sizeDelta.x, min);
             rt.sizeDelta = new Vector2(min, rt.sizeDelta.y);
-
-            float neWidth = rt.sizeDelta.x;
-            float newHeight = rt.sizeDelta.y;
-            float newX = rt.position.x;
-            float newY = rt.position.y;
 
         }
 
@@ -185,11 +173,11 @@ namespace dorrono.unity.CircleMenu
             // overshoot back inside the stops on the next frame.
             this._rotation = this.CorrectRotation(this._rotation);
             Vector2 startPosition = this.GetStartPosition();
-            var buttonRadius = this.GetCircleButtonRadiusInner() * (float)2;
+            var buttonDiameter = this.GetCircleButtonRadiusInner() * 2;
 
 
             GameObject closeButton = this.CircleMenuCloseButton;
-            this.TransformCircleMenuButton(closeButton, new Vector2(this.CircleMenuPanelInner.transform.position.x, this.CircleMenuPanelInner.transform.position.y), buttonRadius);
+            this.TransformCircleMenuButton(closeButton, new Vector2(this.CircleMenuPanelInner.transform.position.x, this.CircleMenuPanelInner.transform.position.y), buttonDiameter);
 
             List<MenuItems.IMenuItem> circleMenuItems = this.Menu.GetMenuItems();
 
@@ -205,7 +193,7 @@ namespace dorrono.unity.CircleMenu
                 // keeps their listeners and sprites.
                 button.SetActive(this.PositionInViewPort(btnAngle));
 
-                this.TransformCircleMenuButton(button, position, buttonRadius);
+                this.TransformCircleMenuButton(button, position, buttonDiameter);
             }
 
         }
@@ -401,8 +389,8 @@ namespace dorrono.unity.CircleMenu
             var circleRadius = this.Radius;
 
 
-            var aswitch = Mathf.Sin(angleTriangle) * circleRadius / Mathf.Sin(angleCornerA);
-            var radius = Mathf.Cos(angleCornerA) * aswitch;
+            var side = Mathf.Sin(angleTriangle) * circleRadius / Mathf.Sin(angleCornerA);
+            var radius = Mathf.Cos(angleCornerA) * side;
 
             if (radius > this.Radius / 3)
             {
@@ -508,7 +496,7 @@ namespace dorrono.unity.CircleMenu
             float min = 0;
             float max = 0;
 
-            var rest = this.RotationViewPortEnd - (2 * (float)Mathf.PI / this.ButtonsPerCircle) * this.Menu.GetMenuItems().Count;
+            var rest = this.RotationViewPortEnd - (2 * Mathf.PI / this.ButtonsPerCircle) * this.Menu.GetMenuItems().Count;
 
             
 
@@ -521,14 +509,14 @@ namespace dorrono.unity.CircleMenu
                 min = rest ;
             }
 
-            float dtast = (this.RotationViewPortEnd - this.RotationViewPortStart) * this.SoftStop;
-            if (rotation < min - dtast)
+            float maxOvershoot = (this.RotationViewPortEnd - this.RotationViewPortStart) * this.SoftStop;
+            if (rotation < min - maxOvershoot)
             {
-                rotation = min - dtast;
+                rotation = min - maxOvershoot;
             }
-            else if (rotation > max + dtast)
+            else if (rotation > max + maxOvershoot)
             {
-                rotation = max + dtast;
+                rotation = max + maxOvershoot;
             }
 
 
