@@ -211,18 +211,17 @@ namespace dorrono.unity.Eox {
                 // Starting from a part's bounds keeps the origin out of them.
                 var firstRenderer = parentObject.GetComponentInChildren<Renderer>();
                 var combinedBounds = firstRenderer != null ? firstRenderer.bounds : new Bounds();
-                foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>()) {
-                    combinedBounds.Encapsulate(componentsInChild.bounds);
-                    componentsInChild.gameObject.AddComponent<BoxCollider>();
+                foreach (Renderer childRenderer in parentObject.GetComponentsInChildren<Renderer>()) {
+                    combinedBounds.Encapsulate(childRenderer.bounds);
+                    childRenderer.gameObject.AddComponent<BoxCollider>();
                 }
                 // Moving each renderer by the full offset and then the parent back down by its Y
-                // centres the model on X and Z while keeping its height; translateVec is not used.
-                var translateVecTemp = transform.position - combinedBounds.center;
-                var translateVec = new Vector3(translateVecTemp.x, 0, translateVecTemp.z);
-                foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>()) {
-                    componentsInChild.gameObject.transform.position += translateVecTemp;
+                // centres the model on X and Z while keeping its height.
+                var translateVec = transform.position - combinedBounds.center;
+                foreach (Renderer childRenderer in parentObject.GetComponentsInChildren<Renderer>()) {
+                    childRenderer.gameObject.transform.position += translateVec;
                 }
-                parentObject.transform.position += new Vector3(0, -translateVecTemp.y, 0);
+                parentObject.transform.position += new Vector3(0, -translateVec.y, 0);
 
                 ChangeGenericObject(parentObject);
                 cb(null, true);
@@ -321,13 +320,12 @@ namespace dorrono.unity.Eox {
             // positions before this object's transform applies.
             parentObject.transform.parent = gameObject.transform;
 
-            var translateVecTemp = transform.position - combinedBounds.center;
-            var translateVec = new Vector3(translateVecTemp.x, 0, translateVecTemp.z);
+            var translateVec = transform.position - combinedBounds.center;
             // The parent may still be hidden, so hidden parts are included.
-            foreach (Renderer componentsInChild in parentObject.GetComponentsInChildren<Renderer>(true)) {
-                componentsInChild.gameObject.transform.position += translateVecTemp;
+            foreach (Renderer childRenderer in parentObject.GetComponentsInChildren<Renderer>(true)) {
+                childRenderer.gameObject.transform.position += translateVec;
             }
-            parentObject.transform.position += new Vector3(0, -translateVecTemp.y, 0);
+            parentObject.transform.position += new Vector3(0, -translateVec.y, 0);
 
             parentObject.SetActive(true);
             ChangeGenericObject(parentObject);
@@ -400,13 +398,13 @@ namespace dorrono.unity.Eox {
         public void Explode() {
             // Collects every renderer under this object, which includes the OBJ parts as well as
             // EOX parts.
-            var componentsInChildren = gameObject.GetComponentsInChildren<Renderer>();
-            foreach (Renderer componentsInChild in componentsInChildren) {
-                var temp = new Vector3(
-                    componentsInChild.gameObject.transform.position.x * 0.6f,
-                    componentsInChild.gameObject.transform.position.y * 0.6f,
-                    componentsInChild.gameObject.transform.position.z * 0.6f);
-                componentsInChild.gameObject.transform.position += temp;
+            var renderers = gameObject.GetComponentsInChildren<Renderer>();
+            foreach (Renderer childRenderer in renderers) {
+                var offset = new Vector3(
+                    childRenderer.gameObject.transform.position.x * 0.6f,
+                    childRenderer.gameObject.transform.position.y * 0.6f,
+                    childRenderer.gameObject.transform.position.z * 0.6f);
+                childRenderer.gameObject.transform.position += offset;
             }
         }
 
