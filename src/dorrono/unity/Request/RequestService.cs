@@ -50,7 +50,7 @@ namespace dorrono.unity.Request
                 webRequestState.Request = req;
                 webRequestState.WebRequest = request;
                 webRequestState.Callback = cb;
-                IAsyncResult result = (IAsyncResult)request.BeginGetResponse(new AsyncCallback(WebResponseCallback), webRequestState);
+                request.BeginGetResponse(new AsyncCallback(WebResponseCallback), webRequestState);
             }
             catch (Exception ex)
             {
@@ -105,7 +105,7 @@ namespace dorrono.unity.Request
                 responseStream = webResponse.GetResponseStream();
                 state.WebResponseStream = responseStream;
                 // Read first chunk into buffer
-                IAsyncResult result = (IAsyncResult)responseStream.BeginRead(state.BufferRead, 0, (int)state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
+                IAsyncResult result = responseStream.BeginRead(state.BufferRead, 0, state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
                 ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(ReadTimeoutCallback), state, state.Request.Timeout, true);
             }
             catch (Exception ex)
@@ -137,7 +137,7 @@ namespace dorrono.unity.Request
                 {
                     state.Request.ResponseContentHandler.AddBytes(state.BufferRead, bytesRead, state.Request);
                     // get the next chunk
-                    IAsyncResult result = (IAsyncResult)responseStream.BeginRead(state.BufferRead, 0, (int)state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
+                    IAsyncResult result = responseStream.BeginRead(state.BufferRead, 0, state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
                     ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(ReadTimeoutCallback), state, state.Request.Timeout, true);
                 }
                 else
