@@ -129,9 +129,7 @@ namespace dorrono.unity.CircleMenu
 
         public List<IMenuItem> CreateSubItems(IMenuItem parent)
         {
-            List<IMenuItem> subMenus = null;
-
-            subMenus = new List<IMenuItem>();
+            List<IMenuItem> subMenus = new List<IMenuItem>();
 
             return subMenus;
         }

@@ -65,9 +65,7 @@ namespace dorrono.unity.CircleMenu.MenuItems
                         }
                         foreach (ConfigParam cp in configParams ?? new List<ConfigParam>())
                         {
-                            ConfigParamMenuItem item = null;
-
-                            item = new ConfigParamMenuItem()
+                            ConfigParamMenuItem item = new ConfigParamMenuItem()
                             {
                                 Parent = this,
                                 Name = cp.name,
