@@ -64,26 +64,7 @@ namespace dorrono.unity.Lib
 
 		public Texture2D CreateCircleTexture(int width, int height, float r, float cx, float cy, Texture2D sourceTex)
 		{
-			Texture2D circleTexture = new Texture2D(width, height);
-			for (int i = (int)(cx - r); i < cx + r; i++)
-			{
-				for (int j = (int)(cy - r); j < cy + r; j++)
-				{
-					float dx = i - cx;
-					float dy = j - cy;
-					float distance = Mathf.Sqrt(dx * dx + dy * dy);
-					if (distance <= r)
-					{
-						circleTexture.SetPixel(i - (int)(cx - r), j - (int)(cy - r), sourceTex.GetPixel(i, j));
-					}
-					else
-					{
-						circleTexture.SetPixel(i - (int)(cx - r), j - (int)(cy - r), Color.clear);
-					}
-				}
-			}
-			circleTexture.Apply();
-			return circleTexture;
+			return CreateInnerCircle(sourceTex, width, height, r, cx, cy);
 		}
 	}
 }
