@@ -105,8 +105,7 @@ namespace dorrono.unity.Request
                 responseStream = webResponse.GetResponseStream();
                 state.WebResponseStream = responseStream;
                 // Read first chunk into buffer
-                IAsyncResult result = responseStream.BeginRead(state.BufferRead, 0, state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
-                ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(ReadTimeoutCallback), state, state.Request.Timeout, true);
+                BeginRead(state);
             }
             catch (Exception ex)
             {
@@ -137,8 +136,7 @@ namespace dorrono.unity.Request
                 {
                     state.Request.ResponseContentHandler.AddBytes(state.BufferRead, bytesRead, state.Request);
                     // get the next chunk
-                    IAsyncResult result = responseStream.BeginRead(state.BufferRead, 0, state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
-                    ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(ReadTimeoutCallback), state, state.Request.Timeout, true);
+                    BeginRead(state);
                 }
                 else
                 {
@@ -169,6 +167,12 @@ namespace dorrono.unity.Request
         /// The web request's Timeout does not reach reads of the response stream, so a read still
         /// pending after it closes the stream, which ends the read with an error.
         /// </summary>
+        private void BeginRead(WebRequestState state)
+        {
+            IAsyncResult result = state.WebResponseStream.BeginRead(state.BufferRead, 0, state.Request.BufferSize, new AsyncCallback(ReadCallback), state);
+            ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(ReadTimeoutCallback), state, state.Request.Timeout, true);
+        }
+
         private void ReadTimeoutCallback(object state, bool timedOut)
         {
             if (timedOut)
