@@ -209,16 +209,16 @@ namespace dorrono.unity.Eox {
                 parentObject.transform.parent = gameObject.transform;
 
                 // Starting from a part's bounds keeps the origin out of them.
-                var firstRenderer = parentObject.GetComponentInChildren<Renderer>();
-                var combinedBounds = firstRenderer != null ? firstRenderer.bounds : new Bounds();
-                foreach (Renderer childRenderer in parentObject.GetComponentsInChildren<Renderer>()) {
+                var renderers = parentObject.GetComponentsInChildren<Renderer>();
+                var combinedBounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
+                foreach (Renderer childRenderer in renderers) {
                     combinedBounds.Encapsulate(childRenderer.bounds);
                     childRenderer.gameObject.AddComponent<BoxCollider>();
                 }
                 // Moving each renderer by the full offset and then the parent back down by its Y
                 // centres the model on X and Z while keeping its height.
                 var translateVec = transform.position - combinedBounds.center;
-                foreach (Renderer childRenderer in parentObject.GetComponentsInChildren<Renderer>()) {
+                foreach (Renderer childRenderer in renderers) {
                     childRenderer.gameObject.transform.position += translateVec;
                 }
                 parentObject.transform.position += new Vector3(0, -translateVec.y, 0);
